@@ -1,0 +1,8 @@
+namespace Braritra.Shared.AppState
+{
+    public enum AppState
+    {
+        Foreground = 0,
+        Background
+    }
+}

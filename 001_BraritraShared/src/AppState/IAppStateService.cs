@@ -1,0 +1,7 @@
+namespace Braritra.Shared.AppState
+{
+    public interface IAppStateService
+    {
+        AppState AppState { get; }
+    }
+}

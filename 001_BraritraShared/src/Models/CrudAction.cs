@@ -1,0 +1,10 @@
+namespace Braritra.Shared.Models
+{
+    public enum CrudAction
+    {
+        Created,
+        Updated,
+        Deleted,
+        Restored
+    }
+}

@@ -1,0 +1,11 @@
+namespace Braritra.Shared.Notifications
+{
+    public enum NotificationTarget
+    {
+        Alert,
+
+        BackgroundUpdate,
+
+        InAppUpdate
+    }
+}

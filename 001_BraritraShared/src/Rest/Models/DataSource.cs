@@ -1,0 +1,8 @@
+namespace Braritra.Shared.Rest.Models
+{
+    public enum DataSource
+    {
+        Live,
+        Cached
+    }
+}

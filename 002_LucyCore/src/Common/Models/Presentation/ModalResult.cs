@@ -1,0 +1,17 @@
+using System;
+
+namespace Lucy.Core.Common.Models.Presentation
+{
+    public class ModalResult
+    {
+        public ModalCloseType CloseType { get; set; }
+
+        public string Message { get; set; }
+
+        public object Payload { get; set; }
+
+        public object OriginalPayload { get; set; }
+
+        public Exception Exception { get; set; }
+    }
+}

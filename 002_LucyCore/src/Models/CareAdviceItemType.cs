@@ -1,0 +1,13 @@
+namespace Lucy.Core.Models
+{
+    public enum CareAdviceItemType
+    {
+        CaregiverAdvice,
+        CaregiverCommunity,
+        SmartCare,
+        Guidebook,
+        Partners,
+        Hygiene,
+        Sustainability
+    }
+}

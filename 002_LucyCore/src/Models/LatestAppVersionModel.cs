@@ -1,0 +1,7 @@
+namespace Lucy.Core.Models
+{
+    public class LatestAppVersionModel
+    {
+        public string LatestAppVersion { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lucy.Core.ViewModels.Family
+{
+    public interface IFamilyListItem
+    {
+        string Title { get; }
+    }
+}

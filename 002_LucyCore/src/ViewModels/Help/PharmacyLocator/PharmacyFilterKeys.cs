@@ -1,0 +1,9 @@
+namespace Lucy.Core.ViewModels.Help.PharmacyLocator
+{
+    public enum PharmacyFilterKeys
+    {
+        Country,
+        State,
+        City
+    }
+}

@@ -1,0 +1,12 @@
+namespace Lucy.Core.ViewModels.Help.QandA
+{
+    public class QuestionsAnswersItem
+    {
+        public string Description { get; }
+
+        public QuestionsAnswersItem(string description)
+        {
+            Description = description;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lucy.Core.ViewModels.Home
+{
+    public enum CategoryType
+    {
+        ToDo,
+        CareTeam,
+        CareAdvice
+    }
+}

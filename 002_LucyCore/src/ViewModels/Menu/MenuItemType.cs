@@ -1,0 +1,13 @@
+namespace Lucy.Core.ViewModels.Menu
+{
+    public enum MenuItemType
+    {
+        MyAccount,
+        Notifications,
+        Hardware,
+        LovedOne,
+        Products,
+        PharmacyLocator,
+        Help
+    }
+}

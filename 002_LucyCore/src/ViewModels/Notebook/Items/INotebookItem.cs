@@ -1,0 +1,9 @@
+namespace Lucy.Core.ViewModels.Notebook.Items
+{
+    using System;
+
+    public interface INotebookItem
+    {
+        DateTime Date { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lucy.Core.ViewModels.Notebook.Items
+{
+    internal enum VoteType
+    {
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lucy.Core.ViewModels.ToDo
+{
+    public enum ToDoHeaderType
+    {
+        Today,
+        Upcoming,
+        Done
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lucy.Core.ViewModels.ToDo
+{
+    public enum ToDoSectionType
+    {
+        Today,
+        Upcoming,
+        Done
+    }
+}

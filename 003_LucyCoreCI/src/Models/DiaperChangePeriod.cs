@@ -1,0 +1,9 @@
+namespace Lucy.Core.CI.Models
+{
+    public enum DiaperChangePeriod
+    {
+        Day,
+        Week,
+        Month
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lucy.Core.CI.Models
+{
+    public class MonthlyReport
+    {
+        public string? TimezoneOffset { get; set; }
+        public string? CultureCode { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+
+namespace Lucy.Core.CI.Models
+{
+    public class ProductsListData
+    {
+        public IList<Market> Markets { get; }
+
+        public ProductsListData(IEnumerable<MarketModel> data)
+        {
+            Markets = new List<Market>();
+
+            foreach (var country in data)
+            {
+                Markets.Add(new Market(country));
+            }
+        }
+    }
+}

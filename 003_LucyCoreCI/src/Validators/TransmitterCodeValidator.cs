@@ -1,0 +1,29 @@
+using FluentValidation;
+using Lucy.Core.CI.Utilities;
+using Lucy.Core.Common.Models.ValidationInterfaces;
+using Lucy.Core.Common.Services.Localization;
+using Lucy.Core.Common.Validators;
+
+namespace Lucy.Core.CI.Validators
+{
+    /// <inheritdoc />
+    public class TransmitterCodeValidator : BaseValidator<IHasTransmitterCode>
+    {
+        public TransmitterCodeValidator(ILocalizationService localizationService) : base(localizationService)
+        {
+            var validationMessage = Localization.EmptyTransmitterCode;
+
+            RuleFor(sender => sender.TransmitterCode.Substring(8).Replace(" ", ""))
+               .NotNull()
+               .WithMessage(validationMessage)
+               .NotEmpty()
+               .WithMessage(validationMessage)
+               .Length(TransmitterCodeHelper.TransmitterCodeMaxLength)
+               .WithMessage(Localization.TransmitterCodeLength)
+               .Matches("(?<=^.{8})\\d+$")
+               .WithMessage(Localization.OnlyDigits)
+               .Must(code => TransmitterCodeHelper.IsTransmitterCodeValid(code))
+               .WithMessage(Localization.InvalidTransmitterCode);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System.Threading.Tasks;
+using Lucy.Core.Common.ViewModels.Base;
+using MvvmCross;
+
+namespace Lucy.Core.CI.ViewModels.Base
+{
+    public class BaseTabViewModel : BaseViewModel
+    {
+        bool? _wasInitSuccessful;
+        bool _mustRefresh;
+        protected readonly LucyContext LucyContext = Mvx.IoCProvider.Resolve<LucyContext>();
+
+        public override async Task Initialize()
+        {
+            await base.Initialize();
+            var success = await RetrieveDataAsync();
+            WasInitSuccessful = success;
+        }
+
+        protected virtual Task<bool> RetrieveDataAsync() => Task.FromResult(true);
+
+        public override async void ViewAppearing()
+        {
+            base.ViewAppearing();
+
+            if (WasInitSuccessful == false && !LucyContext.IsLoggingOut)
+            {
+                var success = await RetrieveDataAsync();
+                WasInitSuccessful = success;
+            }
+            else if (_mustRefresh)
+            {
+                _mustRefresh = false;
+                await RetrieveDataAsync();
+            }
+        }
+
+        protected bool? WasInitSuccessful
+        {
+            get => _wasInitSuccessful;
+            private set
+            {
+                var previousValue = _wasInitSuccessful;
+                if (previousValue != value)
+                {
+                    _wasInitSuccessful = value;
+                    OnWasInitSuccessfulChanged();
+                }
+            }
+        }
+
+        protected virtual void OnWasInitSuccessfulChanged()
+        {
+        }
+
+        protected virtual async void ForceRefresh()
+        {
+            _mustRefresh = true;
+            if (ViewTracker.CurrentViewModel == this)
+            {
+                _mustRefresh = false;
+                await RetrieveDataAsync();
+            }
+        }
+    }
+}

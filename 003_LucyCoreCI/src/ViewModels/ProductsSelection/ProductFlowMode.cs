@@ -1,0 +1,10 @@
+namespace Lucy.Core.CI.ViewModels.ProductsSelection
+{
+    public enum ProductFlowMode
+    {
+        NewProduct,
+        ReplaceProduct,
+        TransmitterFlow,
+        FromHomeView
+    }
+}

@@ -1,0 +1,17 @@
+using System.Threading.Tasks;
+using Lucy.Core.Common.Services.Localization;
+using Lucy.Core.Common.Utilities;
+
+namespace Lucy.Core.CI.ViewModels.Transmitter
+{
+    public class ProductAddedViewModel : MilestoneViewModel<SetupGatewayViewModel>
+    {
+        protected override Task OnPrimaryAsync()
+        {
+            return NavigationService.PopToRoot();
+        }
+        
+        public override string SecondaryButtonText => LocalizationService.Localized.ProductAdded.SecondaryButtonText;
+        public override Localization.MilestoneBase Localization => LocalizationService.Localized.ProductAdded;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lucy.Core.CI.ViewModels.Transmitter.TestConnectivity
+{
+    public enum TestLightType
+    {
+        SteadyLight,
+        BlinkingLight,
+        NoLight
+    }
+}

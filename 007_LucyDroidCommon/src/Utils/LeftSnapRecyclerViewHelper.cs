@@ -1,0 +1,88 @@
+using Android.Views;
+using AndroidX.RecyclerView.Widget;
+
+namespace Lucy.Droid.Common.Utils
+{
+    public class LeftSnapRecyclerViewHelper : LinearSnapHelper
+    {
+        private OrientationHelper _horizontalHelper;
+
+        public override View FindSnapView(RecyclerView.LayoutManager layoutManager)
+        {
+            return GetStartView(
+                layoutManager as LinearLayoutManager,
+                GetHorizontalHelper(layoutManager));
+        }
+
+        public override int[] CalculateDistanceToFinalSnap(RecyclerView.LayoutManager layoutManager, View targetView)
+        {
+            var result = new int[2];
+            result[0] = DistanceToStart(targetView, GetHorizontalHelper(layoutManager));
+            result[1] = 0;
+            return result;
+        }
+
+        public override int FindTargetSnapPosition(RecyclerView.LayoutManager layoutManager, int velocityX, int velocityY)
+        {
+            var startView = FindSnapView(layoutManager);
+            if (startView == null)
+            {
+                return RecyclerView.NoPosition;
+            }
+
+            var currentPosition = layoutManager.GetPosition(startView);
+            if (velocityX >= 0)
+            {
+                if (currentPosition + 1 >= layoutManager.ItemCount - 1)
+                {
+                    return layoutManager.ItemCount - 1;
+                }
+                
+                return currentPosition + 1;
+            }
+            
+            if (currentPosition - 1 <= 0)
+            {
+                return 0;
+            }
+            
+            return currentPosition - 1;
+        }
+
+        private static View GetStartView(LinearLayoutManager layoutManager,
+            OrientationHelper helper)
+        {
+            var firstChild = layoutManager.FindFirstVisibleItemPosition();
+            var lastChild = layoutManager.FindLastCompletelyVisibleItemPosition();
+            var isLastItem = layoutManager.ItemCount - 1;
+
+            if (firstChild != RecyclerView.NoPosition)
+            {
+                var child = layoutManager.FindViewByPosition(firstChild);
+                if (helper.GetDecoratedEnd(child) < helper.GetDecoratedMeasurement(child) / 2)
+                {
+                    child = layoutManager.FindViewByPosition(firstChild + 1);
+                }
+                else if (lastChild == isLastItem)
+                {
+                    child = layoutManager.FindViewByPosition(isLastItem);
+                }
+
+                return child;
+            }
+
+            return null;
+        }
+
+        private static int DistanceToStart(View targetView, OrientationHelper helper)
+        {
+            return helper.GetDecoratedStart(targetView) - helper.StartAfterPadding;
+        }
+
+        private OrientationHelper GetHorizontalHelper(RecyclerView.LayoutManager layoutManager)
+        {
+            return _horizontalHelper ??=
+                OrientationHelper.CreateHorizontalHelper(layoutManager);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lucy.Droid.Common.Views
+{
+    public interface IPagerFragment
+    {
+        void PageSelected();
+        void SetFragmentActivitySettings();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lucy.Droid.Common.Views
+{
+    public interface IPresentingActivity
+    {
+        void SetStatusBarBackground(int resourceId);
+    }
+}
