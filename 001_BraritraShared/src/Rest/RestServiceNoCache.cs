@@ -87,7 +87,7 @@ namespace Braritra.Shared.Rest
             return requestMessage;
         }
 
-        protected virtual Task<ResponseData> DeleteAsync(string requestUri, object content, CancellationToken token = default)
+        protected virtual Task<ResponseData> DeleteAsync(string requestUri, object content = null, CancellationToken token = default)
         {
             return SendAsync(HttpMethod.Delete, requestUri, content, true, token);
         }
@@ -191,12 +191,12 @@ namespace Braritra.Shared.Rest
             return SendAsync<T>(HttpMethod.Post, requestUri, content, true, null, token);
         }
 
-        protected virtual Task<ResponseData> PostAsync(string requestUri, object content, CancellationToken token = default)
+        protected virtual Task<ResponseData> PostAsync(string requestUri, object content = null, CancellationToken token = default)
         {
             return SendAsync(HttpMethod.Post, requestUri, content, true, token);
         }
 
-        protected virtual Task<ResponseData> PutAsync(string requestUri, object content, CancellationToken token = default)
+        protected virtual Task<ResponseData> PutAsync(string requestUri, object content = null, CancellationToken token = default)
         {
             return SendAsync(HttpMethod.Put, requestUri, content, true, token);
         }
@@ -256,13 +256,13 @@ namespace Braritra.Shared.Rest
             throw new ForbiddenException("New access token did not work", unauthorizedException);
         }
 
-        protected virtual Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content, bool authorized, TryGetResultFunc<T> parser, CancellationToken token = default)
+        protected virtual Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content = null, bool authorized = false, TryGetResultFunc<T> responseHandler = null, CancellationToken token = default)
         {
             var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, parser, t), cts.Token);
+            return SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, responseHandler, t), cts.Token);
         }
 
-        protected virtual Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized, CancellationToken token = default)
+        protected virtual Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized = false, CancellationToken token = default)
         {
             var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
             return SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, t), cts.Token);
