@@ -18,7 +18,7 @@ using Lucy.Core.Common.ViewModels;
 using Braritra.Shared.Localization;
 using Braritra.Shared.Logging;
 using Braritra.Shared.Rest.Models;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Services.Session;
 

@@ -8,7 +8,7 @@ using Lucy.Core.Common.ViewModels.Base;
 using Braritra.Shared.Localization;
 using Lucy.Core.Common.Services.Localization;
 using MvvmCross;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 
 namespace Lucy.Core.CI.ViewModels
 {

@@ -1,6 +1,6 @@
 using FluentValidation;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 
 namespace Lucy.Core.Common.Validators
 {

@@ -1,7 +1,7 @@
 using FluentValidation;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 
 namespace Lucy.Core.Common.Validators
 {

@@ -1,7 +1,7 @@
 using System;
 
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 
 using MvvmCross;
 using MvvmCross.Commands;

@@ -4,7 +4,7 @@ using Braritra.Shared.Rest.Models;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.LanguagePicker;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Models;
 using System;
 using System.Collections.Generic;

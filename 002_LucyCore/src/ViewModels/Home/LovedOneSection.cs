@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Lucy.Core.Common.Models.LovedOne;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.ViewModels.LovedOne;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.ViewModels.Base;
 using Lucy.Core.Common.ViewModels.Help;
 using MvvmCross.ViewModels;

@@ -6,7 +6,7 @@ using Braritra.Shared.Rest.Models;
 using Lucy.Core.CI.Models;
 using Lucy.Core.CI.Services.LucyApi;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.ViewModels.Base;
 
 namespace Lucy.Core.CI.ViewModels.History

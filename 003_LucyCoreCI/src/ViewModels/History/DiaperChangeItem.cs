@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Braritra.Shared.Models;
 using Lucy.Core.CI.Models;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Utilities;
 using Lucy.Core.Common.ViewModels.Base;
 

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Utilities;
 
 namespace Lucy.Core.CI.ViewModels.Transmitter

@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Utilities;
 using Lucy.Core.Common.ViewModels;
 using Lucy.Core.Common.ViewModels.Base;

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.ViewModels;
 using MvvmCross.ViewModels;
 

@@ -7,7 +7,7 @@ using Lucy.Core.CI.Models;
 using Lucy.Core.CI.Services.LucyApi;
 using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Services.Storage;
 using Lucy.Core.Common.ViewModels.Base;
 using MvvmCross.Commands;

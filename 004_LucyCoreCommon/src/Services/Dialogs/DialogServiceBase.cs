@@ -31,13 +31,13 @@ namespace Lucy.Core.Common.Services.Dialogs
         public async Task<bool> ShowAlert(string title, string message, string confirmationButtonText, bool closeButtonVisible = false, bool isDestructive = false)
         {
             var result = await ShowGenericAlert(title, message, confirmationButtonText, closeButtonVisible: closeButtonVisible, isPrimaryDestructive: isDestructive);
-            return result == DialogResult.Primary;
+            return result == DialogResult.PrimaryButton;
         }
 
         public async Task<bool> ShowTwoOptionsAlert(string title, string message, string firstButtonText, string secondButtonText)
         {
             var result = await ShowGenericAlert(title, message, firstButtonText, secondaryButtonTitle: secondButtonText);
-            return result == DialogResult.Primary;
+            return result == DialogResult.PrimaryButton;
         }
 
         public Task<bool> ShowTermsOfUseDialog(string content, bool buttonHidden = false)
@@ -130,14 +130,14 @@ namespace Lucy.Core.Common.Services.Dialogs
             {
                 switch (status)
                 {
-                    case TransmitterStatus.NotConnected:
-                    case TransmitterStatus.StripDetachedFromBrief:
+                    case TransmitterStatus.NoData:
+                    case TransmitterStatus.FirstDry:
                         title = localization.StatusNoData;
                         description = localization.NoDataModalDescription;
                         button = localization.Troubleshoot;
                         break;
-                    case TransmitterStatus.CalculationError:
-                    case TransmitterStatus.StripDetachedFromTransmitter:
+                    case TransmitterStatus.PoorDataDry:
+                    case TransmitterStatus.PoorDataSomeUrine:
                         title = localization.StatusPoorData;
                         description = localization.PoorDataModalDescription;
                         button = localization.Troubleshoot;

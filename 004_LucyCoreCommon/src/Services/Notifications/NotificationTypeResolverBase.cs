@@ -29,7 +29,7 @@ namespace Lucy.Core.Common.Services.Notifications
         public Braritra.Shared.Notifications.NotificationDetails GetNotificationDetails(NotificationType notificationType,
             string payload = null, bool appInForeground = false)
         {
-            var target = Braritra.Shared.Notifications.NotificationTarget.DontShow;
+            var target = Braritra.Shared.Notifications.NotificationTarget.Alert;
             string title;
             string body;
 
@@ -42,13 +42,13 @@ namespace Lucy.Core.Common.Services.Notifications
                 case NotificationType.ToDoCrud:
                 case NotificationType.NewCareTeamAssociated:
                 case NotificationType.CareTeamUpdate:
-                    target = Braritra.Shared.Notifications.NotificationTarget.LetDeviceControllByDefault;
+                    target = Braritra.Shared.Notifications.NotificationTarget.BackgroundUpdate;
                     title = null;
                     body = null;
                     break;
                 case NotificationType.HardwareConnectionGood:
                 case NotificationType.DiaperChanged:
-                    target = Braritra.Shared.Notifications.NotificationTarget.AlwaysShow;
+                    target = Braritra.Shared.Notifications.NotificationTarget.InAppUpdate;
                     title = null;
                     body = null;
                     break;

@@ -26,7 +26,7 @@ namespace Lucy.Core.Common.ViewModels.Base
 
         protected abstract Task<ResponseData> DeleteItem(T item);
 
-        protected virtual void TrackDeleteEvent(T item) => AnalyticsHelper.TrackCrudEvent(item, CrudAction.Delete, item.Id);
+        protected virtual void TrackDeleteEvent(T item) => AnalyticsHelper.TrackCrudEvent(item, CrudAction.Deleted, item.Id);
 
         private async Task OnDeleteAsync()
         {

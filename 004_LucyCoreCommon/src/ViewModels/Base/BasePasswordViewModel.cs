@@ -4,7 +4,7 @@ using Braritra.Shared.Rest.Models;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services.LucyApi;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Utilities;
 using Lucy.Core.Common.Validators;
 using MvvmCross;

@@ -8,7 +8,7 @@ using Lucy.Core.Common.Services;
 using Lucy.Core.Common.Services.Network;
 using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using MvvmCross;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;

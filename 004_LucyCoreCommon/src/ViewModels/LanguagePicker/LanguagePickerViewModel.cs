@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using Lucy.Core.Common.Models;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 
 namespace Lucy.Core.Common.ViewModels.LanguagePicker
 {
     public class LanguagePickerViewModel : PickerViewModel
     {
-        public LanguagePicker Localization { get; }
+        public Services.Localization.Localization.LanguagePicker Localization { get; }
 
         public LanguagePickerViewModel()
         {

@@ -9,7 +9,7 @@ using FluentValidation.Results;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services.LucyApi;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.ViewModels.Base;
 using Lucy.Core.Common.Validators;
 

@@ -3,7 +3,7 @@ using Braritra.Shared.Rest.Exceptions;
 using Braritra.Shared.Rest.Models;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services.LucyApi;
-using Lucy.Core.Common.Services.Localization.Localization;
+using static Lucy.Core.Common.Services.Localization.Localization;
 using MvvmCross.Commands;
 
 namespace Lucy.Core.Common.ViewModels.SignIn

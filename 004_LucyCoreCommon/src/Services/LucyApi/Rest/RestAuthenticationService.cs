@@ -53,7 +53,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
 
         private Task<AuthenticationResult> RequestTokenAsync(string requestUri, object content)
         {
-            return RequestTask(HttpMethod.Post, requestUri, content, false,
+            return RequestTask<AuthenticationResult>(HttpMethod.Post, requestUri, content, false,
                 TryGetAuthenticationRequestResult, CancellationSource.Token);
 
             bool TryGetAuthenticationRequestResult(HttpResponseMessage response, JsonTextReader json, out AuthenticationResult authenticationResult)

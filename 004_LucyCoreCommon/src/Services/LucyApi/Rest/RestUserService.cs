@@ -45,7 +45,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
                 Country = country,
             };
 
-            return SendAsync(HttpMethod.Post, "createuser", payload, responseHandler: TryGetAuthenticationResult);
+            return SendAsync<AuthenticationResult>(HttpMethod.Post, "createuser", payload, responseHandler: TryGetAuthenticationResult);
         }
 
         public Task<ResponseData<Account>> GetAccountAsync(bool forceRefresh)
@@ -122,7 +122,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
                 code,
             };
 
-            return SendAsync(HttpMethod.Put, "verifycode", payload, responseHandler: TryGetVerifyCodeResult);
+            return SendAsync<VerifyCodeResult>(HttpMethod.Put, "verifycode", payload, responseHandler: TryGetVerifyCodeResult);
 
             bool TryGetVerifyCodeResult(HttpResponseMessage response, JsonTextReader json,
                 out VerifyCodeResult result)
@@ -169,7 +169,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
                 newPassword = password       
             };
 
-            return SendAsync(HttpMethod.Post, "setnewpassword", payload, responseHandler: TryGetAuthenticationResult);
+            return SendAsync<AuthenticationResult>(HttpMethod.Post, "setnewpassword", payload, responseHandler: TryGetAuthenticationResult);
         }
 
         public Task<ResponseData> DeleteAccount()
@@ -185,7 +185,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
                 newPassword
             };
 
-            return SendAsync(HttpMethod.Post, "changepassword", payload, true, TryGetChangePasswordResult);
+            return SendAsync<bool>(HttpMethod.Post, "changepassword", payload, true, TryGetChangePasswordResult);
         }
         internal static bool TryGetChangePasswordResult(HttpResponseMessage response, JsonTextReader json, out bool result)
         {

@@ -1,0 +1,12 @@
+using MvvmCross.Plugin.Messenger;
+
+namespace Lucy.Core.Common.Messages
+{
+    public class UsernameChangedMessage : MvxMessage
+    {
+        public UsernameChangedMessage(object sender)
+            : base(sender)
+        {
+        }
+    }
+}

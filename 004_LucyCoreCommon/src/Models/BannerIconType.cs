@@ -1,0 +1,10 @@
+namespace Lucy.Core.Common.Models
+{
+    public enum BannerIconType
+    {
+        Checkbox,
+        Note,
+        ToDo,
+        TrackChange
+    }
+}

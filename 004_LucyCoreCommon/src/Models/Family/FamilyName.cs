@@ -1,0 +1,7 @@
+namespace Lucy.Core.Common.Models.Family
+{
+    public class FamilyName
+    {
+        public string Name { get; set; }
+    }
+}

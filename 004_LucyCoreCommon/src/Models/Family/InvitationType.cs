@@ -1,0 +1,8 @@
+namespace Lucy.Core.Common.Models.Family
+{
+    public enum InvitationType
+    {
+        Sms,
+        Email
+    }
+}

@@ -1,0 +1,32 @@
+namespace Lucy.Core.Common.Models
+{
+    public enum NotificationType
+    {
+        Unknown,
+        NoteCrud,
+        ToDoCrud,
+        NewCareTeamAssociated,
+        CareTeamUpdate,
+        WetnessScoreChanged,
+        HardwareConnectionChanged,
+        DiaperChangeCrud,
+        HardwareConnectionGood,
+        DiaperChanged,
+        AlertNewToDo,
+        AlertNewNote,
+        AlertLightlyWetDiaper,
+        AlertWetDiaper,
+        AlertConsiderChangingDiaper,
+        AlertHardwareConnectionError,
+        AlertStripDetachedFromTransmitter,
+        AlertSomeUrineOverdue,
+        AlertCareTeamYouWereRemoved,
+        AlertCareTeamMemberRemoved,
+        AlertCareTeamDismissed,
+        AlertCareTeamYouAreOwner,
+        AlertCareTeamOwnerChanged,
+        AlertCareTeamMemberJoined,
+        AlertCareTeamMemberLeft,
+        AlertCareTeamInviteSent
+    }
+}

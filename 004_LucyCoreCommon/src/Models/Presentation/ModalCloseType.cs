@@ -1,0 +1,9 @@
+namespace Lucy.Core.Common.Models.Presentation
+{
+    public enum ModalCloseType
+    {
+        Default,
+        Primary,
+        Secondary
+    }
+}

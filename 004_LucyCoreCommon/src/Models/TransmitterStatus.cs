@@ -1,0 +1,16 @@
+namespace Lucy.Core.Common.Models
+{
+    public enum TransmitterStatus
+    {
+        NoTransmitter,
+        Dry,
+        SomeUrine,
+        Wet,
+        NoData,
+        FirstDry,
+        PoorDataDry,
+        PoorDataSomeUrine,
+        Paused,
+        ActivationError
+    }
+}

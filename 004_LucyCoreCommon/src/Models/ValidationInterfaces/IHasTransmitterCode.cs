@@ -1,0 +1,7 @@
+namespace Lucy.Core.Common.Models.ValidationInterfaces
+{
+    public interface IHasTransmitterCode
+    {
+        string TransmitterCode { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lucy.Core.Common.Models.ValidationInterfaces
+{
+    public interface IHasVerificationCode
+    {
+        string Code { get; }
+    }
+}

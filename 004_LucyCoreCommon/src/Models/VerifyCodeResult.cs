@@ -1,0 +1,10 @@
+namespace Lucy.Core.Common.Models
+{
+    public enum VerifyCodeResult
+    {
+        Success,
+        WrongCode,
+        NewCodeRequired,
+        WrongAccount
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lucy.Core.Common.Security
+{
+    public interface ISecurityContext
+    {
+        LucyPrincipal User { get; }
+    }
+}

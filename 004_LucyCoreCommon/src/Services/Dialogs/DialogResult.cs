@@ -1,0 +1,12 @@
+namespace Lucy.Core.Common.Services.Dialogs
+{
+    /// <summary>
+    /// The button that closed a dialog.
+    /// </summary>
+    public enum DialogResult
+    {
+        PrimaryButton,
+        SecondaryButton,
+        CloseButton
+    }
+}

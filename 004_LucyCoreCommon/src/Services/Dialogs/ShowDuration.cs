@@ -1,0 +1,8 @@
+namespace Lucy.Core.Common.Services.Dialogs
+{
+    public enum ShowDuration
+    {
+        Short,
+        Long
+    }
+}

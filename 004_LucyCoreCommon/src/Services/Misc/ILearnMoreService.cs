@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Lucy.Core.Common.Services.Misc
+{
+    public interface ILearnMoreService
+    {
+        Task ShowLearnMore();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lucy.Core.Common.Services.Network
+{
+    public interface INetworkConnectivityService
+    {
+        bool IsReachable { get; }
+    }
+}

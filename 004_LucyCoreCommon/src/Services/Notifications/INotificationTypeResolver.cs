@@ -1,0 +1,8 @@
+using Lucy.Core.Common.Models;
+
+namespace Lucy.Core.Common.Services.Notifications
+{
+    public interface INotificationTypeResolver : Braritra.Shared.Notifications.INotificationTypeResolver<NotificationType>
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using Lucy.Core.Common.Models;
+
+namespace Lucy.Core.Common.Utilities
+{
+    public static class TodoHelper
+    {
+        /// <summary>
+        /// The to-do's date in local time.
+        /// </summary>
+        public static DateTime? GetDate(this ToDoModel toDo)
+        {
+            return toDo.Date?.ToLocalTime();
+        }
+
+        /// <summary>
+        /// An open to-do whose date is past: its time, or the whole day when it has no time.
+        /// </summary>
+        public static bool IsOverdue(this ToDoModel toDo)
+        {
+            var date = toDo.GetDate();
+            if (toDo.Done || date == null)
+            {
+                return false;
+            }
+
+            return toDo.HasTime ? date.Value < DateTime.Now : date.Value.Date < DateTime.Today;
+        }
+
+        /// <summary>
+        /// An open to-do for today that is not overdue yet.
+        /// </summary>
+        public static bool IsToday(this ToDoModel toDo)
+        {
+            return !toDo.Done && toDo.GetDate()?.Date == DateTime.Today && !toDo.IsOverdue();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lucy.Core.Common.ViewModels.Base
+{
+    public enum ItemDetail
+    {
+        Default,
+        OpenMail,
+        OpenDial
+    }
+}

@@ -1,0 +1,14 @@
+namespace Lucy.Core.Common.ViewModels.Base
+{
+    public enum VideoType
+    {
+        Full,
+        SetupGateway,
+        InsertBattery,
+        AssembleIndicator,
+        AttachIndicator,
+        CleanIndicator,
+        ReplaceStrip,
+        UsingIndicator
+    }
+}
