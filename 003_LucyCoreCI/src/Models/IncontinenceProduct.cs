@@ -100,7 +100,7 @@ namespace Lucy.Core.CI.Models
 
         private async Task OpenWebshopLinkAsync()
         {
-            var url = await _languagePickerService.GetValueForKey(WebshopLinkKey, throwExceptionWhenNotFound: true, _localizationService.Localized?.IntroCards);
+            var url = await _languagePickerService.GetValueForKey(WebshopLinkKey, fallbackToDefault: true, _localizationService.Localized?.IntroCards);
             await BrowserHelper.TryOpenBrowser(url, null, BrowserLaunchMode.External);
         }
 

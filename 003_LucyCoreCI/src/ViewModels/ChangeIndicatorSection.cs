@@ -155,7 +155,7 @@ namespace Lucy.Core.CI.ViewModels
                 {
                     var result = await _dialogService.ShowHomeInfoModal(Localization, currentStatus, IsBatteryFlat, IsSomeUrineOverdue);
 
-                    if (result == DialogResult.Positive)
+                    if (result == DialogResult.PrimaryButton)
                     {
                         await _navigationService.Navigate<Transmitter.InsertBatteryViewModel, bool>(true);
                     }
@@ -168,7 +168,7 @@ namespace Lucy.Core.CI.ViewModels
                 {
                     var result = await _dialogService.ShowHomeInfoModal(Localization, currentStatus, IsBatteryFlat, false);
 
-                    if (result == DialogResult.Positive)
+                    if (result == DialogResult.PrimaryButton)
                     {
                         await _troubleshootNavigationService.NavigateToTroubleshoot();
                     }

@@ -125,8 +125,8 @@ namespace Lucy.Core.CI.ViewModels
             if (successful)
             {
                 AnalyticsHelper.TrackEvent(
-                    "Transmitter connected",
-                    new ("TransmitterCode", _lucyContext.TransmitterCode));
+                    "Transmitter disconnected",
+                    ("TransmitterCode", _lucyContext.TransmitterCode));
 
                 _lucyContext.TransmitterCode = null;
                 _messenger.Publish(new TransmitterUpdatedMessage(this));
@@ -151,7 +151,7 @@ namespace Lucy.Core.CI.ViewModels
 
             IsLoading = false;
             
-            await HandleRequestError(transmitterStatusResult.Error, ErrorAction.AlertAndClose);
+            await HandleRequestError(transmitterStatusResult.Error, ErrorAction.Alert);
         }
     }
 }

@@ -19,8 +19,6 @@ using Braritra.Shared.Localization;
 using Braritra.Shared.Logging;
 using Braritra.Shared.Rest.Models;
 using static Lucy.Core.Common.Services.Localization.Localization;
-using Lucy.Core.Common.Extensions;
-using Lucy.Core.Common.Services.Session;
 
 namespace Lucy.Core.CI.ViewModels
 {
@@ -30,8 +28,9 @@ namespace Lucy.Core.CI.ViewModels
         {
             private bool _selected;
 
-            public EventItem(EventType eventType, string eventName, bool selected = false, bool canDeselect = true)
+            public EventItem(EventType eventType, string eventName, bool selected = false, bool canDeselect = true, bool hiddenIcon = false)
             {
+                HiddenIcon = hiddenIcon;
                 EventName = eventName;
                 EventType = eventType;
                 CanDeselect = canDeselect;
@@ -45,6 +44,8 @@ namespace Lucy.Core.CI.ViewModels
             public string Id => EventType.ToString();
 
             public bool CanDeselect { get; }
+
+            public bool HiddenIcon { get; }
 
             public bool Selected
             {
@@ -145,7 +146,7 @@ namespace Lucy.Core.CI.ViewModels
             UpdateDiaperChange(ref request, newChange, result.Value.Id);
 
             AnalyticsHelper.TrackCrudEvent(request,
-                newChange ? Braritra.Shared.Models.CrudAction.Create : Braritra.Shared.Models.CrudAction.Update,
+                newChange ? Braritra.Shared.Models.CrudAction.Created : Braritra.Shared.Models.CrudAction.Updated,
                 request.DiaperChangeId,
                 ("ReportedByChangeIndicator", request.ReportedByChangeIndicator.ToString()));
 
@@ -154,7 +155,7 @@ namespace Lucy.Core.CI.ViewModels
                     this,
                     request,
                     EditedItem,
-                    newChange ? Braritra.Shared.Models.CrudAction.Create : Braritra.Shared.Models.CrudAction.Update));
+                    newChange ? Braritra.Shared.Models.CrudAction.Created : Braritra.Shared.Models.CrudAction.Updated));
 
             return true;
         }
@@ -215,7 +216,7 @@ namespace Lucy.Core.CI.ViewModels
 
             return HaveEqualContent(changed, original)
                 ? ReturnResult(new ModalResult(ModalCloseType.Cancel, null, null, null))
-                : ReturnResult(new ModalResult(ModalCloseType.ConfirmCancel, Localization.TrackChangeCanceledSnackbar, changed, original));
+                : ReturnResult(new ModalResult(ModalCloseType.Undo, Localization.TrackChangeCanceledSnackbar, changed, original));
         }
 
         private static bool HaveEqualContent(DiaperChange item1, DiaperChange item2)

@@ -1,7 +1,6 @@
 using Lucy.Core.CI.Services.LucyApi;
 using Lucy.Core.Common.ViewModels;
 using System;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.CI.Models;
 using Lucy.Core.Common.Services.Storage;
 using Lucy.Core.Common.ViewModels.Base;

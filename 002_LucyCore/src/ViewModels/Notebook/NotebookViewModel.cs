@@ -259,7 +259,7 @@ namespace Lucy.Core.ViewModels.Notebook
         private async Task ShowEditModal(Note payload, Note originalPayload, bool editMode = true)
         {
             var result = await NavigationService.Navigate<AddNoteViewModel, ModalParameter<Note>, ModalResult>(new ModalParameter<Note>(payload, originalPayload, editMode));
-            HandleAddResult(result, (p, op) => ShowEditModal(p, op, editMode));
+            HandleAddResult<Note>(result, (p, op) => ShowEditModal(p, op, editMode));
         }
 
         private void NoteSaved(NoteCrudMessage obj)

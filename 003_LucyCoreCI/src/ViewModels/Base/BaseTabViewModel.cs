@@ -1,4 +1,6 @@
+using System;
 using System.Threading.Tasks;
+using Lucy.Core.Common.Models.Presentation;
 using Lucy.Core.Common.ViewModels.Base;
 using MvvmCross;
 
@@ -60,6 +62,22 @@ namespace Lucy.Core.CI.ViewModels.Base
             {
                 _mustRefresh = false;
                 await RetrieveDataAsync();
+            }
+        }
+
+        /// <summary>
+        /// After an add or edit modal: a banner when it was saved, or a snackbar to reopen what was discarded.
+        /// </summary>
+        protected void HandleAddResult<T>(ModalResult result, Func<T, T, Task> reopen) where T : class
+        {
+            switch (result?.CloseType)
+            {
+                case ModalCloseType.Success:
+                    DialogService.ShowBanner(result.Message);
+                    break;
+                case ModalCloseType.Undo:
+                    DialogService.ShowUndoSnackbar(result.Message, async () => await reopen(result.Payload as T, result.OriginalPayload as T));
+                    break;
             }
         }
     }

@@ -29,14 +29,14 @@ namespace Lucy.Core.CI.ViewModels.Help
         {
             return new List<HelpItem>
                    {
-                       new HelpItem("in_box_item", _localization.FullInstruction, NavigateToVideo(VideoType.FullInstruction, _localization.FullInstruction), ItemPlacement.First),
+                       new HelpItem("in_box_item", _localization.FullInstruction, NavigateToVideo(VideoType.Full, _localization.FullInstruction), ItemPlacement.First),
                        new HelpItem("gateway_item", _localization.SetupGateway, NavigateToVideo(VideoType.SetupGateway, _localization.SetupGateway)),
-                       new HelpItem("assemble_item", _localization.AssembleChangeIndicator, NavigateToVideo(VideoType.AssembleChangeIndicator, _localization.AssembleChangeIndicator)),
-                       new HelpItem("attach_item", _localization.AttachChangeIndicator, NavigateToVideo(VideoType.AttachChangeIndicator, _localization.AttachChangeIndicator)),
-                       new HelpItem("use_item", _localization.UseOfChangeIndicator, NavigateToVideo(VideoType.UseOfChangeIndicator, _localization.UseOfChangeIndicator, _localization.UseOfChangeIndicatorDescription)),
-                       new HelpItem("cleaning_item", _localization.CleaningChangeIndicator, NavigateToVideo(VideoType.CleaningChangeIndicator, _localization.CleaningChangeIndicator)),
-                       new HelpItem("replace_strip_item", _localization.StripReplacement, NavigateToVideo(VideoType.StripReplacement, _localization.StripReplacement)),
-                       new HelpItem("battery_item", _localization.BatteryReplacement, NavigateToVideo(VideoType.BatteryReplacement, _localization.BatteryReplacement), ItemPlacement.Last)
+                       new HelpItem("assemble_item", _localization.AssembleChangeIndicator, NavigateToVideo(VideoType.AssembleIndicator, _localization.AssembleChangeIndicator)),
+                       new HelpItem("attach_item", _localization.AttachChangeIndicator, NavigateToVideo(VideoType.AttachIndicator, _localization.AttachChangeIndicator)),
+                       new HelpItem("use_item", _localization.UseOfChangeIndicator, NavigateToVideo(VideoType.UsingIndicator, _localization.UseOfChangeIndicator, _localization.UseOfChangeIndicatorDescription)),
+                       new HelpItem("cleaning_item", _localization.CleaningChangeIndicator, NavigateToVideo(VideoType.CleanIndicator, _localization.CleaningChangeIndicator)),
+                       new HelpItem("replace_strip_item", _localization.StripReplacement, NavigateToVideo(VideoType.ReplaceStrip, _localization.StripReplacement)),
+                       new HelpItem("battery_item", _localization.BatteryReplacement, NavigateToVideo(VideoType.InsertBattery, _localization.BatteryReplacement), ItemPlacement.Last)
                    };
         }
 

@@ -42,7 +42,7 @@ namespace Lucy.Core.CI.ViewModels.History
         public string ButtonText { get; private set; }
 
         /// <inheritdoc />
-        public Insights Localization { get; }
+        public Common.Services.Localization.Localization.Insights Localization { get; }
 
         /// <inheritdoc />
         protected override string SnackbarMessage => Localization.ChangeDeletedSnackbar;
@@ -51,7 +51,7 @@ namespace Lucy.Core.CI.ViewModels.History
         protected override Task<ResponseData> DeleteItem(DiaperChangeItem item) => _diaperChangeService.DeleteDiaperChangeAsync(item.GetDto());
 
         /// <inheritdoc />
-        protected override void TrackDeleteEvent(DiaperChangeItem item) => Braritra.Shared.Logging.AnalyticsHelper.TrackCrudEvent(item, CrudAction.Delete, item.Id, ("ReportedByChangeIndicator", item.ReportedByChangeIndicator.ToString()));
+        protected override void TrackDeleteEvent(DiaperChangeItem item) => Braritra.Shared.Logging.AnalyticsHelper.TrackCrudEvent(item, CrudAction.Deleted, item.Id, ("ReportedByChangeIndicator", item.ReportedByChangeIndicator.ToString()));
 
         /// <inheritdoc />
         public override void Prepare(DiaperChangeItem parameter)

@@ -15,7 +15,7 @@ namespace Lucy.Core.CI.ViewModels.History
     public class DiaperChangeItem : BaseListItem<DiaperChangeModel>
     {
         /// <inheritdoc />
-        public DiaperChangeItem(DiaperChange change, Insights localization, ItemPlacement placement) : base(new DiaperChangeModel(change))
+        public DiaperChangeItem(DiaperChange change, Common.Services.Localization.Localization.Insights localization, ItemPlacement placement) : base(new DiaperChangeModel(change))
         {
             Placement = placement;
             Localization = localization;
@@ -105,7 +105,7 @@ namespace Lucy.Core.CI.ViewModels.History
         /// <summary>
         /// Gets the localization.
         /// </summary>
-        public Insights Localization { get; }
+        public Common.Services.Localization.Localization.Insights Localization { get; }
 
         /// <summary>
         /// Gets the DiaperChange DTO instance.

@@ -11,7 +11,6 @@ using Lucy.Core.CI.Models;
 using Lucy.Core.CI.ViewModels.Base;
 using Lucy.Core.CI.ViewModels.History;
 using Braritra.Shared.Logging;
-using Braritra.Shared.Logging.Models;
 using Braritra.Shared.Utilities;
 using Braritra.Shared.Models;
 using Braritra.Shared.Rest.Models;
@@ -423,11 +422,11 @@ namespace Lucy.Core.CI.ViewModels.Insights
         {
             switch (message.NotificationType)
             {
-                case NotificationType.NewFamilyAssociated:
+                case NotificationType.NewCareTeamAssociated:
                     ForceRefresh();
                     break;
-                case NotificationType.DiaperChangeUpdated:
-                case NotificationType.FamilyLeft:
+                case NotificationType.DiaperChangeCrud:
+                case NotificationType.CareTeamUpdate:
                     IsRefreshButtonVisible = true;
                     break;
             }
@@ -553,7 +552,7 @@ namespace Lucy.Core.CI.ViewModels.Insights
                 ModalParameter<DiaperChange>, ModalResult>(
                 new ModalParameter<DiaperChange>(payload, originalPayload, editMode));
 
-            HandleAddResult(result, (changePayload, originalChangePayload) =>
+            HandleAddResult<DiaperChange>(result, (changePayload, originalChangePayload) =>
                 ShowEditModal(changePayload, originalChangePayload, editMode));
         }
 
@@ -599,7 +598,7 @@ namespace Lucy.Core.CI.ViewModels.Insights
                     ItemPlacement itemPlacement = ItemPlacement.Middle;
                     if (diagramValues.Count() == 1)
                     {
-                        itemPlacement = ItemPlacement.Single;
+                        itemPlacement = ItemPlacement.FirstAndLast;
                     }
                     else if (diagramValues.First() == diaperChange)
                     {

@@ -204,7 +204,7 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
         {
             ResponseData<ProductsListData> result = null;
             Task<ResponseData<ProductsListData>> request = Task.Run(async () => result = await _productSelectionService.GetProductsDataAsync());
-            if (await HandleRequestAsync(request, ErrorAction.ShowDialog) && result.Value != null)
+            if (await HandleRequestAsync(request, ErrorAction.Alert) && result.Value != null)
             {
                 _productsData = result.Value;
                 await RaisePropertyChanged(nameof(CanSelectMarket));

@@ -5,6 +5,8 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
         NewProduct,
         ReplaceProduct,
         TransmitterFlow,
-        FromHomeView
+        FromHomeView,
+        ChangeProductType,
+        ReplaceProductType
     }
 }

@@ -97,10 +97,10 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
 			var dialogResult = await DialogService.ShowGenericAlert(title, subtitle, cancelButton, null, okButton, null, true, null);
 			switch (dialogResult)
 			{
-				case DialogResult.Cancel:
+				case DialogResult.PrimaryButton:
 					await OnFindProductAsync(ProductFlowMode.ReplaceProduct);
 					break;
-				case DialogResult.Ok:
+				case DialogResult.SecondaryButton:
 					await ShowDeleteProductDialogAsync();
 					break;
 			}

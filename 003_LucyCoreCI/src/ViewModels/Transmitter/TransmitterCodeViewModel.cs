@@ -65,15 +65,14 @@ namespace Lucy.Core.CI.ViewModels.Transmitter
             }
 
             Task<ResponseData> request = Task.Run(() => _transmitterService.ConnectTransmitterAsync(code.Substring(0, 12)));
-            if (await HandleRequestAsync(request, ErrorAction.OnlyLog, async (ex) =>
+            if (await HandleRequestAsync(request, ErrorAction.None, async (ex) =>
                 {
                     if (ex is ConflictException)
                     {
                         await DialogService.ShowAlert(
                             Localization.CodeInUseDialogTitle,
                             Localization.CodeInUseDialogDescription,
-                            DialogsLocalization.OK,
-                            cancelable: false);
+                            DialogsLocalization.OK);
                     }
                     else
                     {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Braritra.Shared.Rest.Models;
 using Lucy.Core.CI.Models;
 using Lucy.Core.CI.Services.LucyApi;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Services.Localization;
 using static Lucy.Core.Common.Services.Localization.Localization;
 using Lucy.Core.Common.Services.Storage;
@@ -46,7 +45,7 @@ namespace Lucy.Core.CI.ViewModels.UntrackedChanges
 
         public override bool ModalPresentation => true;
 
-        public UntrackedChanges Localization { get; }
+        public Common.Services.Localization.Localization.UntrackedChanges Localization { get; }
 
         public bool HasItems => Items.Any();
 

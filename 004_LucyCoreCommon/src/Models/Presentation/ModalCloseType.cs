@@ -2,8 +2,10 @@ namespace Lucy.Core.Common.Models.Presentation
 {
     public enum ModalCloseType
     {
-        Default,
-        Primary,
-        Secondary
+        Cancel,
+        Success,
+        Undo,
+        Edit,
+        Delete
     }
 }

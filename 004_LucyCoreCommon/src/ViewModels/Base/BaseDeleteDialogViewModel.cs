@@ -33,13 +33,13 @@ namespace Lucy.Core.Common.ViewModels.Base
             if (await HandleRequestAsync(DeleteItem(_notebookItem)))
             {
                 TrackDeleteEvent(_notebookItem);
-                await ReturnResult(ModalCloseType.Secondary, SnackbarMessage);
+                await ReturnResult(ModalCloseType.Delete, SnackbarMessage);
             }
         }
 
         private Task OnPrimaryAsync()
         {
-            return ReturnResult(ModalCloseType.Primary);
+            return ReturnResult(ModalCloseType.Edit);
         }
 
         public override bool ModalPresentation => true;
@@ -60,7 +60,7 @@ namespace Lucy.Core.Common.ViewModels.Base
             Date = _notebookItem.DateText;
         }
 
-        private Task OnCloseAsync() => ReturnResult(ModalCloseType.Default);
+        private Task OnCloseAsync() => ReturnResult(ModalCloseType.Cancel);
 
         public TaskCompletionSource<object> CloseCompletionSource { get; set; }
 

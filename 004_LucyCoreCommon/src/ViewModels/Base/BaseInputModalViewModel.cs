@@ -19,7 +19,7 @@ namespace Lucy.Core.Common.ViewModels.Base
             PrimaryCommand = new MvxAsyncCommand(OnPrimaryAsync, () => CanExecutePrimaryCommand);
         }
 
-        protected virtual Task OnCloseAsync() => ReturnResult(new ModalResult(ModalCloseType.Default, null));
+        protected virtual Task OnCloseAsync() => ReturnResult(new ModalResult(ModalCloseType.Cancel, null));
         protected virtual bool CanExecutePrimaryCommand => true;
 
         protected abstract Task<bool> SendRequest();
@@ -30,7 +30,7 @@ namespace Lucy.Core.Common.ViewModels.Base
         {
             if (await SendRequest())
             {
-                await ReturnResult(new ModalResult(ModalCloseType.Primary, SuccessMessage));
+                await ReturnResult(new ModalResult(ModalCloseType.Success, SuccessMessage));
             }
         }
 

@@ -14,7 +14,7 @@ namespace Lucy.Core.Common.ViewModels.Help
         /// </summary>
         public bool HasAdditionalImage { get; }
 
-        public HelpItem(string id, string title, System.Func<Task> action, ItemPlacement placement, ItemDetail detail = ItemDetail.Default, bool hasAdditionalImage = false)
+        public HelpItem(string id, string title, System.Func<Task> action, ItemPlacement placement = ItemPlacement.Middle, ItemDetail detail = ItemDetail.Default, bool hasAdditionalImage = false)
             : base(id, title, placement, action)
         {
             Detail = detail;

@@ -84,7 +84,7 @@ namespace Lucy.Core.CI.Services.LucyApi.Rest
         {
             var url = $"gettodayschanges?timeZoneOffset={Local.GetUtcOffset(DateTime.Now)}";
 
-            var result = await SendAsync<IList<DiaperChange>>(HttpMethod.Get, url, body: null, addClientSecret: true, tryGetResultFunc: TryGetRecentChanges);
+            var result = await SendAsync<IList<DiaperChange>>(HttpMethod.Get, url, null, true, TryGetRecentChanges);
 
             if (result.Value == null)
             {
@@ -110,7 +110,7 @@ namespace Lucy.Core.CI.Services.LucyApi.Rest
 
             var url = $"getdiaperchanges?startDate={date}&timeZoneOffset={timeZone}";
 
-            return SendAsync<IList<DiaperChange>>(HttpMethod.Get, url, body: null, addClientSecret: true, tryGetResultFunc: TryGetDiaperChanges);
+            return SendAsync<IList<DiaperChange>>(HttpMethod.Get, url, null, true, TryGetDiaperChanges);
         }
 
         /// <summary>

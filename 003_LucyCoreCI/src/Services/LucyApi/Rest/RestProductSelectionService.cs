@@ -33,7 +33,7 @@ namespace Lucy.Core.CI.Services.LucyApi.Rest
         /// </summary>
         /// <returns>The current product.</returns>
         public Task<ResponseData<IncontinenceProductModel>> GetCurrentProductAsync() =>
-            SendAsync<IncontinenceProductModel>(HttpMethod.Get, "getproduct", body: null, addClientSecret: true, tryGetResultFunc: TryGetProduct);
+            SendAsync<IncontinenceProductModel>(HttpMethod.Get, "getproduct", null, true, TryGetProduct);
 
         /// <summary>
         /// Removes the product.

@@ -74,7 +74,7 @@ namespace Lucy.Core.CI.ViewModels.Transmitter.TestConnectivity
         {
             ResponseData<bool> connected = null;
             Task<ResponseData<bool>> request = Task.Run(async () => connected = await _transmitterService.TestConnectionAsync());
-            if (!await HandleRequestAsync(request, ErrorAction.ShowToast)) 
+            if (!await HandleRequestAsync(request, ErrorAction.Toast)) 
                 return;
 
             if (connected.Value)
@@ -98,7 +98,7 @@ namespace Lucy.Core.CI.ViewModels.Transmitter.TestConnectivity
             var result = connectionFailed ? await ShowConnectionFailedDialog() : await ShowTransmitterErrorDialog();
             switch (result)
             {
-                case DialogResult.Primary:
+                case DialogResult.PrimaryButton:
                     if (connectionFailed)
                     {
                         await _troubleshootNavigationService.NavigateToConnectionErrorsTroubleshoot();
@@ -108,7 +108,7 @@ namespace Lucy.Core.CI.ViewModels.Transmitter.TestConnectivity
                         await _troubleshootNavigationService.NavigateToChangeIndicatorTroubleshoot();
                     }
                     break;
-                case DialogResult.Secondary:
+                case DialogResult.SecondaryButton:
                     if (!_lucyContext.IsSettingUpChangeIndicator || _lucyContext.HasSelectedProduct)
                     {
                         await NavigationService.PopToRoot();

@@ -1,0 +1,9 @@
+namespace Lucy.Core.CI.Models
+{
+    public enum StripLength
+    {
+        Short,
+        Medium,
+        Long
+    }
+}

@@ -1,0 +1,6 @@
+namespace Lucy.Core.CI.ViewModels.Transmitter
+{
+    public interface IInsertBatteryViewModel
+    {
+    }
+}
