@@ -22,7 +22,6 @@ using Lucy.Core.ViewModels.Add;
 using Lucy.Core.CI.ViewModels.Insights;
 using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.Services.Storage;
-using Lucy.Core.Common.Services.Notebook;
 
 namespace Lucy.Core.ViewModels
 {
@@ -97,7 +96,7 @@ namespace Lucy.Core.ViewModels
 
             switch (closeType)
             {
-                case ModalCloseType.Confirm:
+                case ModalCloseType.Success:
                     DialogService.ShowBanner(
                         result?.Message,
                         successBannerIconType);

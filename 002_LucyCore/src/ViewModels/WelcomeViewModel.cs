@@ -13,7 +13,6 @@ using Lucy.Core.Common.Services.Notifications;
 using Lucy.Core.Common.Services.Misc;
 using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.ViewModels.Base;
-using Lucy.Core.Common.ViewModels.Menu;
 using Lucy.Core.Common.ViewModels.SignIn;
 using Lucy.Core.ViewModels.NewAccount.CountrySelection;
 using Braritra.Shared.Rest.Exceptions;

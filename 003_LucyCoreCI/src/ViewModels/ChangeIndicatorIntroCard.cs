@@ -42,7 +42,7 @@ namespace Lucy.Core.CI.ViewModels
             return false;
         }
 
-        public ChangeIndicatorIntroCard SetupForDismissTime(int dismissCount, DateTime? lastDismiss)
+        public ChangeIndicatorIntroCard SetupForDismissTime(int dismissCount, DateTime? lastDismiss = null)
         {
             Title = Localization.ChangeIndicatorTitle;
             ButtonText = Localization.ChangeIndicatorLearnMore;

@@ -18,7 +18,7 @@ namespace Lucy.Core.Common.Models
 
         public List<int> Path { get; internal set; }
 
-        public TroubleshootStep(string id, string title, string description, TroubleshootStep[] steps = null)
+        public TroubleshootStep(string id, string title, string description = null, TroubleshootStep[] steps = null)
         {
             Id = id;
             Title = title;

@@ -6,7 +6,7 @@ namespace Lucy.Core.Common.Utilities
 {
     public static class BrowserHelper
     {
-        public static Task TryOpenBrowser(string content, Func<string, Task> fallback, BrowserLaunchMode browserLaunchMode = BrowserLaunchMode.SystemPreferred)
+        public static Task TryOpenBrowser(string content, Func<string, Task> fallback = null, BrowserLaunchMode browserLaunchMode = BrowserLaunchMode.SystemPreferred)
         {
             if (Uri.TryCreate(content, UriKind.Absolute, out var parsedUri))
             {

@@ -41,11 +41,11 @@ namespace Lucy.Core.ViewModels.Add
 			if (!await HandleRequestAsync(Task.Run(async () => { result = IsEditMode 
 							? await _notebookService.UpdateNoteAsync(note) 
 							: await _notebookService.SendNoteAsync(note);
-				return result; }), ErrorAction.CloseFragment))
+				return result; }), ErrorAction.Toast))
 				return false;
 			note.NoteId = result.Value.Id;
-			AnalyticsHelper.TrackCrudEvent(note, (!IsEditMode ? CrudAction.Create : CrudAction.Update), note.NoteId);
-			_messenger.Publish(new Common.Messages.NoteCrudMessage(this, note, (!IsEditMode ? CrudAction.Create : CrudAction.Update)));
+			AnalyticsHelper.TrackCrudEvent(note, (!IsEditMode ? CrudAction.Created : CrudAction.Updated), note.NoteId);
+			_messenger.Publish(new Common.Messages.NoteCrudMessage(this, note, (!IsEditMode ? CrudAction.Created : CrudAction.Updated)));
 			return true;
 		}
 
@@ -61,8 +61,8 @@ namespace Lucy.Core.ViewModels.Add
 		protected override Task OnCloseAsync()
 		{
 			var newNote = new Note(NoteText) { NoteId = EditedItem?.NoteId ?? 0 };
-			var result = HaveEqualContent(newNote, EditedItem ?? new Note()) ? new ModalResult(ModalCloseType.Back) :
-				new ModalResult(ModalCloseType.WithResult, Localization.NoteCanceledSnackbar, newNote, EditedItem);
+			var result = HaveEqualContent(newNote, EditedItem ?? new Note()) ? new ModalResult(ModalCloseType.Cancel) :
+				new ModalResult(ModalCloseType.Undo, Localization.NoteCanceledSnackbar, newNote, EditedItem);
 			return ReturnResult(result);
 		}
 

@@ -216,17 +216,17 @@ namespace Lucy.Core.ViewModels.Add
 
             if (!await HandleRequestAsync(Task.Run(async () =>
                 result = isAdding
-                    ? await _toDoService.AddToDoAsync(new ToDo(toDo))
-                    : await _toDoService.UpdateToDoAsync(new ToDo(toDo)))))
+                    ? await _toDoService.AddToDoAsync(new Common.Models.ToDo(toDo))
+                    : await _toDoService.UpdateToDoAsync(new Common.Models.ToDo(toDo)))))
             {
                 return false;
             }
 
             toDo.ToDoId = result.Value.Id;
 
-            AnalyticsHelper.TrackCrudEvent(toDo, isAdding ? CrudAction.Create : CrudAction.Update, toDo.ToDoId);
+            AnalyticsHelper.TrackCrudEvent(toDo, isAdding ? CrudAction.Created : CrudAction.Updated, toDo.ToDoId);
 
-            _messenger.Publish(new ToDoCrudMessage(this, toDo, EditedItem, isAdding ? CrudAction.Create : CrudAction.Update));
+            _messenger.Publish(new ToDoCrudMessage(this, toDo, EditedItem, isAdding ? CrudAction.Created : CrudAction.Updated));
 
             return true;
         }
@@ -286,10 +286,10 @@ namespace Lucy.Core.ViewModels.Add
 
             if (!HaveEqualContent(model, previousModel))
             {
-                return ReturnResult(new ModalResult(ModalCloseType.Discard, Localization.AddToDoCanceledSnackbar, model, previousModel));
+                return ReturnResult(new ModalResult(ModalCloseType.Undo, Localization.AddToDoCanceledSnackbar, model, previousModel));
             }
 
-            return ReturnResult(new ModalResult(ModalCloseType.ApplyingChanges));
+            return ReturnResult(new ModalResult(ModalCloseType.Cancel));
 
         }
 
@@ -310,7 +310,7 @@ namespace Lucy.Core.ViewModels.Add
             if (await HandleRequestAsync(Task.Run(() =>
                 _toDoService.DeleteToDoAsync(toDo.ToDoId))))
             {
-                await ReturnResult(new ModalResult(ModalCloseType.Discard, Localization.ToDoDeleted, toDo));
+                await ReturnResult(new ModalResult(ModalCloseType.Undo, Localization.ToDoDeleted, toDo));
             }
         }
 

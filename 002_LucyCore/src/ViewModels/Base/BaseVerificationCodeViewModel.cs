@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using FluentValidation.Results;
 using MvvmCross.Commands;
-using Braritra.Shared.Enums;
 using Braritra.Shared.Localization;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Models.ValidationInterfaces;
@@ -79,7 +78,7 @@ namespace Lucy.Core.ViewModels.Base
 				}
 				else
 				{
-					await HandleRequestError(responseData.Error, ErrorAction.CloseFragment);
+					await HandleRequestError(responseData.Error, ErrorAction.Toast);
 				}
 			}
 		}
@@ -98,19 +97,19 @@ namespace Lucy.Core.ViewModels.Base
 				result = new VerifyCodeResult?(responseData.Value);
 				return responseData;
 			});
-			if (await HandleRequestAsync(verifyCodeTask, ErrorAction.DisplayErrorDialog))
+			if (await HandleRequestAsync(verifyCodeTask, ErrorAction.Alert))
 			{
 				VerifyCodeResult valueOrDefault = result.GetValueOrDefault();
-				if (valueOrDefault == VerifyCodeResult.Correct)
+				if (valueOrDefault == VerifyCodeResult.Success)
 				{
 					_username.VerificationCode = Code;
 					await NavigationService.Navigate(TargetViewModelType, _username);
 				}
-				else if (valueOrDefault == VerifyCodeResult.Wrongcode)
+				else if (valueOrDefault == VerifyCodeResult.WrongCode)
 				{
 					CodeErrorMessage = Localization.WrongCode;
 				}
-				else if (valueOrDefault == VerifyCodeResult.Codeexpired)
+				else if (valueOrDefault == VerifyCodeResult.NewCodeRequired)
 				{
 					await HandleNewCodeRequiredAsync();
 				}

@@ -4,7 +4,6 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using Braritra.Shared.Logging;
-using Braritra.Shared.Enums;
 using Braritra.Shared.Models;
 using Braritra.Shared.Localization;
 using Lucy.Core.Common.Services.LanguagePicker;
@@ -12,8 +11,9 @@ using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Services.Misc;
 using Lucy.Core.Common.ViewModels.Base;
-using Lucy.Core.Common.Implementations.Default.ViewModels.Base;
 using Lucy.Core.Models;
+using Lucy.Core.Common.Utilities;
+using Xamarin.Essentials;
 using Localization = Lucy.Core.Common.Services.Localization.Localization;
 
 namespace Lucy.Core.ViewModels.CareAdvice
@@ -52,29 +52,8 @@ namespace Lucy.Core.ViewModels.CareAdvice
 
 		private async Task OnItemSelected(CareAdviceItem item)
 		{
-            switch (item.QuestionType)
-            {
-                case CareAdviceQuestionType.DoYouLikeTheContent:
-                    {
-                        if (!(item.IsSelected.HasValue && item.IsSelected.Value))
-                        {
-                            item.IsSelected = await _dialogService.ShowContentHelpDialog(); 
-                        }
-                        else
-                        {
-                            item.IsSelected = null; 
-                        }
-                        break;
-                    }
-                case CareAdviceQuestionType.DoYouLikeTheLanguage:
-                    {
-                        var result = await _languagePickerService.ShowPickLanguageDialog();
-                        if (!String.IsNullOrEmpty(result))
-                            AnalyticAssistant.TrackEvent(Events.UserScreen.HelpCenter.LikeLanguage, (ParameterName.ParametarValue, result));
-
-                        break;
-                    }
-            }
+            var url = await _languagePickerService.GetValueForKey(item.Type + "Url", true, Localization);
+            await BrowserHelper.TryOpenBrowser(url, null, BrowserLaunchMode.External);
         }
 
     }

@@ -266,8 +266,8 @@ namespace Lucy.Core.ViewModels.Family
         {
             switch (message.NotificationType)
             {
-                case NotificationType.NewMember:
-                case NotificationType.RemovedMember:
+                case NotificationType.AlertCareTeamMemberJoined:
+                case NotificationType.AlertCareTeamMemberRemoved:
                     ForceRefresh();
                     break;
             }

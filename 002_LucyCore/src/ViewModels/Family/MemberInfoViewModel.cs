@@ -88,7 +88,7 @@ namespace Lucy.Core.ViewModels.Family
             
             var response = await HandleRequestAsync(
                 Task.Run(() => request.Invoke()),
-                errorAction: ErrorAction.ShowErrorDialog
+                generalErrorAction: ErrorAction.Alert
             );
 
             if (response)

@@ -42,7 +42,7 @@ namespace Lucy.Core.ViewModels.Family
         {
             var response = await HandleRequestAsync(
                 Task.Run(() => _familyGroupService.CreateFamilyAsync(null)),
-                errorAction: ErrorAction.ShowErrorDialog
+                generalErrorAction: ErrorAction.Alert
             );
 
             if (response)

@@ -107,7 +107,7 @@ namespace Lucy.Core.ViewModels.Family
         {
             var response = await HandleRequestAsync(
                 Task.Run(() => _familyGroupService.TransferOwnershipAsync(SelectedItem._id, true)),
-                errorAction: ErrorAction.ShowErrorDialog
+                generalErrorAction: ErrorAction.Alert
             );
 
             if (response)

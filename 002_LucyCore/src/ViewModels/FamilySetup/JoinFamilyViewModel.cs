@@ -11,7 +11,6 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Lucy.Core.Validators;
-using Lucy.Core.Validators.TextChanged;
 
 namespace Lucy.Core.ViewModels.FamilySetup
 {
@@ -50,7 +49,7 @@ namespace Lucy.Core.ViewModels.FamilySetup
         private async Task OnSubmit()
         {
             var getDataTask = Task.Run(async () => await _invitationService.ValidateInvitationCodeAsync(InvitationCode));
-            if (!await HandleRequestAsync(getDataTask, ErrorAction.ShowAlert))
+            if (!await HandleRequestAsync(getDataTask, ErrorAction.Alert))
             {
                 return;
 

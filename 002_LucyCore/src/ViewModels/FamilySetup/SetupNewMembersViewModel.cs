@@ -18,7 +18,6 @@ using Lucy.Core.Common.ViewModels.Base;
 using Lucy.Core.Services.Misc;
 using Lucy.Core.Services.LucyApi;
 using Lucy.Core.Validators;
-using Lucy.Core.Validators.TextChanged;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 

@@ -81,8 +81,8 @@ namespace Lucy.Core.ViewModels.Help
             var hasValidNumber = _languagePickerService.KeyHasValueForUserCountry("PhoneNumber", Localization);
 
             var items = new List<HelpItem>();
-            var sendEmailPlacement = ItemPlacement.Bottom;
-            var emailItemPlacement = hasValidNumber ? ItemPlacement.Top : ItemPlacement.Single;
+            var sendEmailPlacement = ItemPlacement.Last;
+            var emailItemPlacement = hasValidNumber ? ItemPlacement.First : ItemPlacement.FirstAndLast;
 
             items.Add(new HelpItem("email_item", Localization.EmailSupport, OnSendEmail, emailItemPlacement));
             if (hasValidNumber)
@@ -98,11 +98,11 @@ namespace Lucy.Core.ViewModels.Help
             var hasEmail = _languagePickerService.KeyHasEmailValueForUserCountry("Email", Localization);
 
             var items = new List<HelpItem>();
-            items.Add(new HelpItem("about_app_item", Localization.About, async () => await NavigationService.Navigate<AboutViewModel>(), hasEmail ? ItemPlacement.Top : ItemPlacement.Single));
+            items.Add(new HelpItem("about_app_item", Localization.About, async () => await NavigationService.Navigate<AboutViewModel>(), hasEmail ? ItemPlacement.First : ItemPlacement.FirstAndLast));
 
             if (hasEmail)
             {
-                items.Add(new HelpItem("survey_item", Localization.LeaveFeedback, OnOpenSurveyAsync, ItemPlacement.Bottom, ItemDetail.OpenMail));
+                items.Add(new HelpItem("survey_item", Localization.LeaveFeedback, OnOpenSurveyAsync, ItemPlacement.Last, ItemDetail.OpenMail));
             }
 
             return new HelpSection(Localization.About, items.ToArray());

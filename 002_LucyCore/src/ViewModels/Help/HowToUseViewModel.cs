@@ -21,8 +21,8 @@ namespace Lucy.Core.ViewModels.Help
         {
             return new List<HelpItem>()
             {
-                new HelpItem("onboarding_item", _localization.Onboarding, async () => await NavigationService.Navigate<OnboardingRootViewModel, bool>(true), Common.ViewModels.Base.ItemPlacement.Top),
-                new HelpItem("quick_guide_item", _localization.Quickguide, async () => await NavigationService.Navigate<QuickGuideViewModel>(), Common.ViewModels.Base.ItemPlacement.Bottom)
+                new HelpItem("onboarding_item", _localization.Onboarding, async () => await NavigationService.Navigate<OnboardingRootViewModel, bool>(true), Common.ViewModels.Base.ItemPlacement.First),
+                new HelpItem("quick_guide_item", _localization.Quickguide, async () => await NavigationService.Navigate<QuickGuideViewModel>(), Common.ViewModels.Base.ItemPlacement.Last)
             };
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Braritra.Shared.Rest.Models;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Services.LanguagePicker;

@@ -4,6 +4,7 @@ using Braritra.Shared.Rest.Models;
 using Lucy.Core.CI.Messages;
 using Lucy.Core.CI.Models;
 using Lucy.Core.CI.Services.LucyApi;
+using Lucy.Core.CI.Utilities;
 using Lucy.Core.CI.ViewModels;
 using Lucy.Core.CI.ViewModels.Base;
 using Lucy.Core.Common.Messages;
@@ -137,7 +138,7 @@ namespace Lucy.Core.ViewModels.Home
                 return;
             }
 
-            if (introCard.Type == IntroCardType.EmailReport)
+            if (introCard.Type == IntroCardType.MonthlyReport)
             {
                 if ((await _userService.IsCommunicationTypeBlocked(CommunicationType.Email)).Value)
                 {
@@ -243,18 +244,17 @@ namespace Lucy.Core.ViewModels.Home
         {
             switch (message.NotificationType)
             {
-                case NotificationType.KnowledgeArticle:
-                case NotificationType.ToDo:
+                case NotificationType.ToDoCrud:
                     IsRefreshButtonVisible = true;
                     break;
 
-                case NotificationType.CareTeamUpdated:
+                case NotificationType.CareTeamUpdate:
                     RefreshNeeded();
                     break;
 
-                case NotificationType.TransmitterIsFull:
-                case NotificationType.ChangeIntervalExceeded:
-                case NotificationType.ChangeIndicator:
+                case NotificationType.WetnessScoreChanged:
+                case NotificationType.HardwareConnectionChanged:
+                case NotificationType.DiaperChanged:
                     RefreshNeeded(RefreshTarget.Status);
                     break;
             }
@@ -353,6 +353,28 @@ namespace Lucy.Core.ViewModels.Home
             }
 
             return lovedOneResult;
+        }
+
+        private async Task<ResponseData<StatusResult>> RetrieveTransmitterStatus(bool handleError)
+        {
+            var statusResult = await Task.Run(_transmitterService.GetStatusAsync);
+
+            if (statusResult.IsSuccessful)
+            {
+                _lastStatusFetch = DateTime.UtcNow;
+                ChangeIndicatorSection.UpdateTransmitterStatus(statusResult.Value);
+                LucyContext.GatewayCode = statusResult.Value?.GatewayProductCode;
+                LucyContext.TransmitterCode = TransmitterCodeHelper.GetTransmitterCodeWithChecksum(statusResult.Value?.TransmitterProductCode);
+                LucyContext.HasSelectedProduct = statusResult.Value?.HasProduct ?? false;
+                await RaisePropertyChanged(nameof(IsTransmitterRegistered));
+            }
+
+            if (handleError)
+            {
+                await HandleRequestError(statusResult.Error);
+            }
+
+            return statusResult;
         }
 
         private void TimestampsFetched(TimestampsFetchedMessage message)

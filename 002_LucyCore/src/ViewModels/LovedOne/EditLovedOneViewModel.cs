@@ -167,7 +167,7 @@ namespace Lucy.Core.ViewModels.LovedOne
                 About = About
             };
 
-            if (await HandleRequestAsync(_lovedOneService.CreateOrUpdateLovedOneAsync(model), ErrorAction.ExitApplication))
+            if (await HandleRequestAsync(_lovedOneService.CreateOrUpdateLovedOneAsync(model), ErrorAction.Alert))
             {
                 _originalModel = model;
                 return true;

@@ -1,5 +1,4 @@
 using Lucy.Core.CI;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Models.LovedOne;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Utilities;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Lucy.Core.Common.Common;
 using Lucy.Core.Common.Services.LucyApi;
 using Lucy.Core.Services.Misc;
 using MvvmCross.Commands;
@@ -7,7 +6,6 @@ using Braritra.Shared.Localization;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Validators;
 using Xamarin.Essentials;
-using Lucy.Core.Common.Common.Constants;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.ViewModels.Base;
 
@@ -161,7 +159,7 @@ namespace Lucy.Core.ViewModels.NewAccount
             }
 
             var task = Task.Run(() => _userService.SendVerificationCodeAsync(Name, Email));
-            var result = await HandleRequestAsync(task, ErrorAction.CreateDialog);
+            var result = await HandleRequestAsync(task, ErrorAction.Alert);
             if (result)
             {
                 await DialogService.ShowAlert(Localization.EmailDialogTitle, Localization.EmailDialogSubtitle,

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Braritra.Shared.Extensions;
 using Braritra.Shared.Models;
-using Lucy.Core.Common.Extensions;
 using Braritra.Shared.Logging;
 using Lucy.Core.Common.Messages;
 using Braritra.Shared.Rest.Models;
@@ -143,10 +141,10 @@ namespace Lucy.Core.ViewModels.Notebook
             var closeType = result?.CloseType ?? ModalCloseType.Cancel;
             switch (closeType)
             {
-                case ModalCloseType.Back:
+                case ModalCloseType.Success:
                     DialogService.ShowBanner(result?.Message);
                     break;
-                case ModalCloseType.Action:
+                case ModalCloseType.Undo:
                     DialogService.ShowUndoSnackbar(result?.Message,
                         async () => await OnAddAsync(result?.Payload as Note, result?.OriginalPayload as Note));
                     break;
@@ -240,10 +238,10 @@ namespace Lucy.Core.ViewModels.Notebook
 
             switch (result.CloseType)
             {
-                case ModalCloseType.Back:
+                case ModalCloseType.Edit:
                     await EditItem(note);
                     break;
-                case ModalCloseType.Action:
+                case ModalCloseType.Delete:
                     DeleteItem(note, result.Message);
                     break;
             }
@@ -266,14 +264,14 @@ namespace Lucy.Core.ViewModels.Notebook
         {
             switch (obj.Action)
             {
-                case CrudAction.Create:
+                case CrudAction.Created:
                     _notebookHandler.InsertItem(new NoteModel(obj.Payload), Items);
                     break;
-                case CrudAction.Update:
+                case CrudAction.Updated:
                     _notebookHandler.UpdateItem(new NoteModel(obj.Payload), Items);
                     break;
-                case CrudAction.Delete:
-                case CrudAction.Restore:
+                case CrudAction.Deleted:
+                case CrudAction.Restored:
                     return;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -284,7 +282,7 @@ namespace Lucy.Core.ViewModels.Notebook
         {
             _notebookHandler.DeleteItem(item, Items);
 
-            Messenger.Publish(new NoteCrudMessage(this, item.GetDto(), CrudAction.Delete));
+            Messenger.Publish(new NoteCrudMessage(this, item.GetDto(), CrudAction.Deleted));
 
             DialogService.ShowUndoSnackbar(message, async () => await RestoreItem(item));
         }
@@ -294,9 +292,9 @@ namespace Lucy.Core.ViewModels.Notebook
             var note = item.GetDto();
             if (await HandleRequestAsync(_notebookService.RestoreNoteAsync(note)))
             {
-                AnalyticsHelper.TrackCrudEvent(item, CrudAction.Restore, item.Id);
+                AnalyticsHelper.TrackCrudEvent(item, CrudAction.Restored, item.Id);
 
-                Messenger.Publish(new NoteCrudMessage(this, note, CrudAction.Restore));
+                Messenger.Publish(new NoteCrudMessage(this, note, CrudAction.Restored));
 
                 _notebookHandler.InsertItem(item.Item, Items);
             }
@@ -317,10 +315,10 @@ namespace Lucy.Core.ViewModels.Notebook
         {
             switch (message.NotificationType)
             {
-                case NotificationType.NoteCreated:
+                case NotificationType.NoteCrud:
                     IsRefreshButtonVisible = true;
                     return;
-                case NotificationType.NewUserJoinedFamilyGroup:
+                case NotificationType.NewCareTeamAssociated:
                     ForceRefresh();
                     return;
             }

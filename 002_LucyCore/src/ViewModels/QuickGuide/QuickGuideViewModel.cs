@@ -2,10 +2,8 @@ using System;
 using Lucy.Core.CI.ViewModels;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Navigation;
 using Lucy.Core.Common.ViewModels;
 using Lucy.Core.Common.ViewModels.Base;
-using Lucy.Core.Common.ViewModels.Base.Components;
 using Lucy.Core.ViewModels.Home;
 using Lucy.Core.ViewModels.Home.IntroCards;
 using Lucy.Core.CI;
@@ -59,7 +57,7 @@ namespace Lucy.Core.ViewModels.QuickGuide
             ChangeIndicatorSection = Mvx.IoCProvider.IoCConstruct<ChangeIndicatorSection>();
             ChangeIndicatorSection.UpdateTransmitterStatus(new StatusResult
             {
-                Status = TransmitterStatus.IN_USE,
+                Status = TransmitterStatus.Dry,
                 StatusChangedDateTime = DateTime.Now.AddMinutes(-10)
             });
 
@@ -221,7 +219,7 @@ namespace Lucy.Core.ViewModels.QuickGuide
                 {
                     new BottomMenu {Type = BottomMenuType.Home, Text = MainLocalization.Home},
                     new BottomMenu {Type = BottomMenuType.History, Text = MainLocalization.History},
-                    new BottomMenu {Type = BottomMenuType.ItemsList, Text = MainLocalization.Notebook},
+                    new BottomMenu {Type = BottomMenuType.Notebook, Text = MainLocalization.Notebook},
                     new BottomMenu {Type = BottomMenuType.Menu, Text = MainLocalization.Menu}
                 };
             }

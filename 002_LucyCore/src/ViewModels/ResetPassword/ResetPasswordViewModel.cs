@@ -1,4 +1,3 @@
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Models.ValidationInterfaces;
 using Lucy.Core.Common.Services.LucyApi;
@@ -58,7 +57,7 @@ namespace Lucy.Core.ViewModels.ResetPassword
                 return;
             }
              
-            var response = await _userService.SendVerificationCodeAsync(email: Email);
+            var response = await _userService.SendVerificationCodeAsync(null, Email);
 
             IsLoading = false;
 

@@ -1,4 +1,3 @@
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.LucyApi;
 using Lucy.Core.Common.ViewModels.Base;

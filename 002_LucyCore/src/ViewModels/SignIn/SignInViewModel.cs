@@ -16,7 +16,6 @@ using MvvmCross.Plugin.Messenger;
 using Xamarin.Essentials;
 using LocalizationModels = Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Models;
-using Lucy.Core.Common.Extensions;
 
 namespace Lucy.Core.ViewModels.SignIn
 {
@@ -51,7 +50,7 @@ namespace Lucy.Core.ViewModels.SignIn
             }
             else
             {
-                await HandleRequestError(exception, ErrorAction.Throw);
+                await HandleRequestError(exception, ErrorAction.Alert);
             }
         }
 

@@ -7,7 +7,6 @@ using Lucy.Core.Services.LucyApi;
 using MvvmCross.Base;
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
-using Lucy.Core.Common.Extensions;
 using LocalizationModels = Lucy.Core.Common.Services.Localization;
 
 namespace Lucy.Core.ViewModels.Survey
@@ -75,7 +74,8 @@ namespace Lucy.Core.ViewModels.Survey
 
             try
             {
-                await HandleRequestAsync(_supportService.SendSurveyEmailAsync(Rating, Comment, _countryCode), ErrorAction.Throw);
+                if (!await HandleRequestAsync(_supportService.SendSurveyEmailAsync(Rating, Comment, _countryCode)))
+                    return;
 
                 RemoveSurveyIntroCard();
 

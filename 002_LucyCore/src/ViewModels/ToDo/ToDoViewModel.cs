@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Braritra.Shared.Rest.Models;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Messages;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.ViewModels.Base;
@@ -105,7 +104,7 @@ namespace Lucy.Core.ViewModels.ToDo
 
             switch (result?.CloseType ?? ModalCloseType.Cancel)
             {
-                case ModalCloseType.Ok:
+                case ModalCloseType.Success:
                     DialogService.ShowBanner(result?.Message, BannerIconType.Checkbox);
                     break;
                 case ModalCloseType.Undo:
@@ -140,7 +139,7 @@ namespace Lucy.Core.ViewModels.ToDo
 
         private void NotificationReceived(NotificationReceivedMessage message)
         {
-            if (message.NotificationType == NotificationType.ToDoUpdated)
+            if (message.NotificationType == NotificationType.ToDoCrud)
             {
                 IsRefreshButtonVisible = true;
             }
@@ -166,7 +165,7 @@ namespace Lucy.Core.ViewModels.ToDo
                 if (response)
                 {
                     _toDoHandler.AddToDo(toDoModel, ToDos);
-                    AnalyticsHelper.TrackCrudEvent(toDo, CrudAction.DeleteAll, toDo.Id);
+                    AnalyticsHelper.TrackCrudEvent(toDo, CrudAction.Restored, toDo.Id);
                 }
             }
 
@@ -174,12 +173,12 @@ namespace Lucy.Core.ViewModels.ToDo
 
             switch (result?.CloseType ?? ModalCloseType.Cancel)
             {
-                case ModalCloseType.Ok:
+                case ModalCloseType.Success:
                     if (!(result?.Payload is ToDoModel todo)) return;
                     _toDoHandler.UpdateToDo(todo, ToDos);
                     break;
 
-                case ModalCloseType.Undo:
+                case ModalCloseType.Edit:
                     if (toDo.Done)
                     {
                         DialogService.ShowUndoSnackbar(result?.Message, OnRemoveAsync);
@@ -197,7 +196,7 @@ namespace Lucy.Core.ViewModels.ToDo
                             {
                                 switch (addResult?.CloseType ?? ModalCloseType.Cancel)
                             {
-                                case ModalCloseType.Ok:
+                                case ModalCloseType.Success:
                                     {
                                         _toDoHandler.UpdateToDo(addResult?.Payload as ToDoModel, ToDos);
                                         break;
@@ -236,17 +235,15 @@ namespace Lucy.Core.ViewModels.ToDo
         {
             switch (obj.Action)
             {
-                case CrudAction.Create:
+                case CrudAction.Created:
                     _toDoHandler.AddToDo(obj.Payload, ToDos);
                     break;
-                case CrudAction.Update:
+                case CrudAction.Updated:
                     _toDoHandler.UpdateToDo(obj.Payload, ToDos);
                     break;
-                case CrudAction.Default:
-                    throw new ArgumentOutOfRangeException();
-                case CrudAction.Delete:
+                case CrudAction.Deleted:
                     break;
-                case CrudAction.DeleteAll:
+                case CrudAction.Restored:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -100,12 +100,12 @@ namespace Lucy.Core.ViewModels.ToDo
 		{
 			var requestTask = Task.Run(async () => await _toDoService.ChangeDoneStatusAsync(_model.ToDoId, !_model.Done));
 
-			if (await HandleRequestAsync(requestTask, ErrorAction.SnackbarErrorMessage))
+			if (await HandleRequestAsync(requestTask, ErrorAction.Toast))
 			{
 				_model.Done = !_model.Done;
 				AnalyticsHelper.TrackEvent(_model.Done ? "ToDo marked as done" : "ToDo marked as undone", _model.ToDoId);
-				Messenger.Publish(new ToDoCrudMessage(this, _model, null, CrudAction.Update));
-				await NavigationService.Close(this, new ModalResult(ModalCloseType.Apply, model: _model));
+				Messenger.Publish(new ToDoCrudMessage(this, _model, null, CrudAction.Updated));
+				await NavigationService.Close(this, new ModalResult(ModalCloseType.Success, model: _model));
 			}
 		}
 
@@ -128,10 +128,10 @@ namespace Lucy.Core.ViewModels.ToDo
 		{
 			var requestTask = Task.Run(async () => await _toDoService.DeleteToDoAsync(_model.ToDoId));
 
-			if (await HandleRequestAsync(requestTask, ErrorAction.SnackbarErrorMessage))
+			if (await HandleRequestAsync(requestTask, ErrorAction.Toast))
 			{
-				AnalyticsHelper.TrackCrudEvent(_model, CrudAction.Delete, _model.ToDoId);
-				Messenger.Publish(new ToDoCrudMessage(this, _model, null, CrudAction.Delete));
+				AnalyticsHelper.TrackCrudEvent(_model, CrudAction.Deleted, _model.ToDoId);
+				Messenger.Publish(new ToDoCrudMessage(this, _model, null, CrudAction.Deleted));
 				await NavigationService.Close(this, new ModalResult(ModalCloseType.Edit, Localization.ToDoDeleted));
 			}
 		}

@@ -37,7 +37,7 @@ namespace Lucy.Core.Services.LucyApi.Rest
         private Task<ResponseData<IList<NoteModel>>> GetAsync(string uri)
         {
             //GET needs a special result parser because it uses list type as model
-            return SendAsync(HttpMethod.Get, uri, null, true, TryGetNotesResult);
+            return SendAsync<IList<NoteModel>>(HttpMethod.Get, uri, null, true, TryGetNotesResult);
         }
 
         public Task<ResponseData> SendNotesListAsync(IEnumerable<Note> notes)

@@ -25,7 +25,7 @@ namespace Lucy.Core.Services.LucyApi.Rest
 
         public Task<ResponseData<IList<ToDoModel>>> GetToDosAsync()
         {
-            return SendAsync(HttpMethod.Get, "gettodos", null, true, TryGetToDosResult);
+            return SendAsync<IList<ToDoModel>>(HttpMethod.Get, "gettodos", null, true, TryGetToDosResult);
         }
 
         public Task<ResponseData<CrudResult>> AddToDoAsync(ToDo toDo)

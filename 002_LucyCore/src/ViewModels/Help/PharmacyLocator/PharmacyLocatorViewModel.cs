@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Lucy.Core.Common.Models.Help;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.ViewModels.Base;
 using Lucy.Core.Models;

@@ -47,14 +47,14 @@ namespace Lucy.Core.ViewModels.Help.Troubleshoot
 
                 if (_step.Steps.Length == 1)
                 {
-                    placement = ItemPlacement.Single;
+                    placement = ItemPlacement.FirstAndLast;
                 }
                 else
                 {
                     if (i == 0)
-                        placement = ItemPlacement.Top;
+                        placement = ItemPlacement.First;
                     else if (i == _step.Steps.Length - 1)
-                        placement = ItemPlacement.Bottom;
+                        placement = ItemPlacement.Last;
                 }
 
                 Items.Add(new TroubleshootItem(subStep.Id, subStep.Title, placement, OnItemSelected, subStep));

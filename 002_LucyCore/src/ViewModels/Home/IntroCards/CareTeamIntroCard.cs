@@ -9,7 +9,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
 
         public CareTeamIntroCard(Action<IntroCard> itemDismissedAction) : base(itemDismissedAction) {}
 
-        public override IntroCardType Type => IntroCardType.CareTeamIntro;
+        public override IntroCardType Type => IntroCardType.CareTeam;
 
         public string Description { get; private set; }
 

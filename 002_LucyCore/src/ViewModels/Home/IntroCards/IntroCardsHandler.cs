@@ -12,7 +12,6 @@ using Lucy.Core.Common.Services.LucyApi;
 using Lucy.Core.Common.Services.Misc;
 using Lucy.Core.Common.Services.Storage;
 using Lucy.Core.Common.Utilities;
-using Lucy.Core.Common.Utilities.Analytics;
 using Lucy.Core.Common.ViewModels;
 using Lucy.Core.Services.LucyApi;
 using Lucy.Core.ViewModels.Family;
@@ -157,7 +156,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
 
         private async Task OpenSurveyAsync()
         {
-            if ((await _userService.IsCommunicationTypeBlocked(Models.CommunicationType.Email)).Value)
+            if ((await _userService.IsCommunicationTypeBlocked(CommunicationType.Email)).Value)
             {
                 var survey = LocalizationService.Localized?.Dialogs;
                 if (survey == null) return;
@@ -197,7 +196,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
         {
             ModalResult result = await _navigationService.Navigate<TrackChangeViewModel, ModalParameter<DiaperChange>, ModalResult>(new ModalParameter<DiaperChange>(payload, originalPayload, false));
 
-            switch (result?.CloseType ?? ModalCloseType.Cancelled)
+            switch (result?.CloseType ?? ModalCloseType.Cancel)
             {
                 case ModalCloseType.Success:
                     _dialogService.ShowBanner(result?.Message);
@@ -258,13 +257,13 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
 
         private async Task<(IntroCard categoryItem, Exception)> RetrieveUntrackedChangesCard()
         {
-            var response = await Task.Run(() => _diaperChangeService.GetUntrackedChangesAsync(null));
+            var response = await Task.Run(() => _diaperChangeService.GetRecentChangesAsync());
             if (!response.IsSuccessful)
                 return (null, response.Error);
             if (response.Value.Count == 0 || _localSettings.UntrackedChangesIntroCardDismissDate != null)
                 return (null, null);
 
-            UntrackChangesIntroCard introCard = new UntrackChangesIntroCard(OnItemDismissed).SetupForUntrackedChanges(response.Value.Count);
+            UntrackChangesIntroCard introCard = new UntrackChangesIntroCard(OnItemDismissed, response.Value.Count);
 
             return (introCard, null);
         }

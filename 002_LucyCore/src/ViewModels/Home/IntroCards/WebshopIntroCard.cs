@@ -11,7 +11,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
 
         public WebshopIntroCard() { }
 
-        public override IntroCardType Type => IntroCardType.WebShop;
+        public override IntroCardType Type => IntroCardType.Webshop;
 
         public string Description { get; private set; }
 

@@ -122,7 +122,7 @@ namespace Lucy.Core.ViewModels.Menu.MyAccount
             ResponseData<bool> result = null;
 
             var changePasswordResult = await HandleRequestAsync(Task.Run(async () => result = await _userService.ChangePassword(CurrentPassword, NewPassword)),
-                ErrorAction.CreateDialog);
+                ErrorAction.Alert);
 
             if (!changePasswordResult)
             {

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Lucy.Core.Common.Extensions;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services;
 using Lucy.Core.Common.Services.Localization;

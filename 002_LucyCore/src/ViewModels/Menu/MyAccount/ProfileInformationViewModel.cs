@@ -3,7 +3,6 @@ using Braritra.Shared.Rest.Models;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.LucyApi;
 using Lucy.Core.Common.Services.Localization;
-using Lucy.Core.Common.Services.Localization.Converters;
 using Lucy.Core.Common.Utilities;
 using Lucy.Core.Common.ViewModels.Base;
 using MvvmCross.Commands;
