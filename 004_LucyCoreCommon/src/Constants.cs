@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 
 using MvvmCross.IoC;
@@ -7,6 +8,11 @@ namespace Lucy.Core.Common
     public class Constants
     {
         public const string LucyHost = "https://api-host.example";
+
+        /// <summary>
+        /// The address of the Lucy service when the environment variable LUCY_API_URL names one, else null.
+        /// </summary>
+        public static readonly string LucyApiUrl = Environment.GetEnvironmentVariable("LUCY_API_URL");
     }
 
     public static class Setup

@@ -6,11 +6,16 @@ namespace Lucy.Core.Common.Utilities
     public static class TodoHelper
     {
         /// <summary>
-        /// The to-do's date in local time.
+        /// The to-do's date in local time; a to-do without a time holds its local date as it is.
         /// </summary>
         public static DateTime? GetDate(this ToDoModel toDo)
         {
-            return toDo.Date?.ToLocalTime();
+            if (toDo.Date == null)
+            {
+                return null;
+            }
+
+            return toDo.HasTime ? toDo.Date.Value.ToLocalTime() : DateTime.SpecifyKind(toDo.Date.Value, DateTimeKind.Local);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Lucy.Tests.CI
         [Fact]
         public void CataloguePayloadBecomesMarketsFamiliesProductsAndSizes()
         {
-            var texts = new LocalizationService(new LogService());
+            var texts = new Lucy.Host.HostLocalizationService(new LogService());
             texts.Initialize(Localization.LocalizationPath);
             MvxIoCContainer.Initialize().RegisterSingleton<ILocalizationService>(texts);
 

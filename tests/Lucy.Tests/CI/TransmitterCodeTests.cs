@@ -15,11 +15,11 @@ namespace Lucy.Tests.CI
     {
         private const string Prefix = "SN (21) ";
 
-        private static readonly LocalizationService Texts = CreateTexts();
+        private static readonly Lucy.Host.HostLocalizationService Texts = CreateTexts();
 
-        private static LocalizationService CreateTexts()
+        private static Lucy.Host.HostLocalizationService CreateTexts()
         {
-            var service = new LocalizationService(new LogService());
+            var service = new Lucy.Host.HostLocalizationService(new LogService());
             service.Initialize(Localization.LocalizationPath);
             return service;
         }

@@ -11,7 +11,7 @@ namespace Lucy.Tests.Common
         [Fact]
         public void EmbeddedEnglishTextsFillEveryKey()
         {
-            var service = new LocalizationService(new LogService());
+            var service = new Lucy.Host.HostLocalizationService(new LogService());
 
             service.Initialize(Localization.LocalizationPath);
 

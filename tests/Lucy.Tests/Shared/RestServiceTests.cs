@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Braritra.Shared.Logging;
 using Braritra.Shared.Rest;
 using Braritra.Shared.Rest.Exceptions;
-using Braritra.Shared.Rest.Services;
 using Xunit;
 
 namespace Lucy.Tests.Shared
@@ -114,7 +113,7 @@ namespace Lucy.Tests.Shared
             }
         }
 
-        private class ScriptedHandlerFactory : IHttpMessageHandlerFactory
+        private class ScriptedHandlerFactory : Braritra.Shared.Rest.Services.IHttpMessageHandlerFactory
         {
             private readonly Queue<Func<HttpResponseMessage>> _answers;
 

@@ -9,8 +9,9 @@ namespace Lucy.Core.Common.Services.Localization
 {
     /// <summary>
     /// The Lucy texts for the device's locale, and the countries where Lucy is offered.
+    /// Each platform derives its own, which knows the device's locale.
     /// </summary>
-    public class LocalizationService : LocalizationServiceBase<LocalizationData>, ILocalizationService
+    public abstract class LocalizationService : LocalizationServiceBase<LocalizationData>, ILocalizationService
     {
         private static readonly string[] CountryCodes =
         {
@@ -19,7 +20,7 @@ namespace Lucy.Core.Common.Services.Localization
 
         private readonly string _deviceLocale;
 
-        public LocalizationService(ILogService logService)
+        protected LocalizationService(ILogService logService)
             : base(logService)
         {
             _deviceLocale = GetCurrentLocale();
@@ -44,7 +45,7 @@ namespace Lucy.Core.Common.Services.Localization
 
         public string GetLocalizedCountryByCode(string countryCode)
         {
-            return string.IsNullOrEmpty(countryCode) ? null : new RegionInfo(countryCode).DisplayName;
+            return string.IsNullOrEmpty(countryCode) ? null : new RegionInfo(countryCode).EnglishName;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
 {
     public class RestAuthenticationService : RestServiceNoCache, IAuthenticationService
     {
-        protected override Uri BaseUri => new Uri("https://service.example");
+        protected override Uri BaseUri => new Uri(Constants.LucyApiUrl ?? "https://service.example");
 
         protected override string RelativeUri => "api/auth/";
 

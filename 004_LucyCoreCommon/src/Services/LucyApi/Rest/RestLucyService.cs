@@ -18,7 +18,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
 
         public const string ApiVersion = "1.1";
 
-        protected override Uri BaseUri => new Uri(new Uri("https://service.example"), "api/");
+        protected override Uri BaseUri => new Uri(new Uri(Constants.LucyApiUrl ?? "https://service.example"), "api/");
 
         protected RestLucyService(ISecurityManager securityManager, IHttpMessageHandlerFactory httpMessageHandlerFactory, ILogService logService) : base(httpMessageHandlerFactory, logService)
         {
