@@ -260,7 +260,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             var response = await Task.Run(() => _diaperChangeService.GetRecentChangesAsync());
             if (!response.IsSuccessful)
                 return (null, response.Error);
-            if (response.Value.Count == 0 || _localSettings.UntrackedChangesIntroCardDismissDate != null)
+            if (response.Value.Count == 0 || !ShouldPresentIntroCard(IntroCardType.UntrackedChanges))
                 return (null, null);
 
             UntrackChangesIntroCard introCard = new UntrackChangesIntroCard(OnItemDismissed, response.Value.Count);
