@@ -54,7 +54,7 @@ namespace Lucy.Host
                 }
 
                 var command = host.ExecuteAsync(line);
-                if (command.IsCompleted && !await command)
+                if (command.IsCompletedSuccessfully && !command.Result)
                 {
                     break;
                 }
