@@ -332,6 +332,16 @@ namespace Lucy.Host
                 return;
             }
 
+            if (item is IEnumerable elements && depth < 3)
+            {
+                // An item that is itself a list (a section of switches): its elements.
+                var inner = elements.Cast<object>().ToList();
+                for (var i = 0; i < inner.Count; i++)
+                {
+                    text.AppendLine($"{indent}[{i}] {Summary(inner[i])}");
+                }
+            }
+
             foreach (var property in ReadableProperties(item.GetType()).Where(p => !IsSimple(p.PropertyType)))
             {
                 if (Read(property, item) is IEnumerable list && depth < 3)

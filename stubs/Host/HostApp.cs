@@ -144,6 +144,11 @@ namespace Lucy.Host
         private async Task DoAsync(string path, string argument)
         {
             var command = Find(path) as ICommand ?? Find(path + "Command") as ICommand;
+            if (command == null && Call(path, argument))
+            {
+                return;
+            }
+
             if (command == null)
             {
                 Console.Out.WriteLine($"No command {path} here.");
@@ -165,6 +170,35 @@ namespace Lucy.Host
             {
                 command.Execute(parameter);
             }
+        }
+
+        /// <summary>
+        /// A method of the screen that its view calls (the date and time pickers), e.g. "do SetDate 2026-12-24".
+        /// </summary>
+        private bool Call(string name, string argument)
+        {
+            foreach (var target in Presenter.Targets)
+            {
+                var method = target.GetType().GetMethods().FirstOrDefault(m => m.Name.Equals(name, StringComparison.OrdinalIgnoreCase)
+                    && m.DeclaringType?.Namespace?.StartsWith("Lucy") == true && m.GetParameters().Length == (argument == null ? 0 : 1));
+                if (method == null)
+                {
+                    continue;
+                }
+
+                try
+                {
+                    method.Invoke(target, argument == null ? null : new[] { Convert(argument, method.GetParameters()[0].ParameterType) });
+                }
+                catch (TargetInvocationException ex)
+                {
+                    Console.Out.WriteLine($"[error] {ex.InnerException?.GetType().Name}: {ex.InnerException?.Message}");
+                }
+
+                return true;
+            }
+
+            return false;
         }
 
         /// <summary>

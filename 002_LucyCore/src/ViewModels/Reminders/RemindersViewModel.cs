@@ -288,13 +288,13 @@ namespace Lucy.Core.ViewModels.Reminders
 
             // Other reminders section
             var otherRemindersSection = new RemindersSection(Localization.RemindersSectionTitle, Localization.RemindersSectionDescription, true);
-            AddItem(otherRemindersSection, ReminderType.ToDo, Localization.ToDo, false);
-            AddItem(otherRemindersSection, ReminderType.UntrackedChanges, Localization.UntrackedChange, false);
-            AddItem(otherRemindersSection, ReminderType.CareTeam, Localization.CareTeam, false);
-            AddItem(otherRemindersSection, ReminderType.Webshop, Localization.Webshop, false);
-            AddItem(otherRemindersSection, ReminderType.MonthlyReport, Localization.MonthlyReport, false);
-            AddItem(otherRemindersSection, ReminderType.News, Localization.TenaNews, false);
-            AddItem(otherRemindersSection, ReminderType.Survey, Localization.Survey, false);
+            AddItem(otherRemindersSection, ReminderType.ToDo, Localization.ToDo, true);
+            AddItem(otherRemindersSection, ReminderType.UntrackedChanges, Localization.UntrackedChange, true);
+            AddItem(otherRemindersSection, ReminderType.CareTeam, Localization.CareTeam, true);
+            AddItem(otherRemindersSection, ReminderType.Webshop, Localization.Webshop, true);
+            AddItem(otherRemindersSection, ReminderType.MonthlyReport, Localization.MonthlyReport, true);
+            AddItem(otherRemindersSection, ReminderType.News, Localization.TenaNews, true);
+            AddItem(otherRemindersSection, ReminderType.Survey, Localization.Survey, true);
             RemindersSections.Add(otherRemindersSection);
         }
 

@@ -102,7 +102,20 @@ namespace Lucy.Core.ViewModels.ToDo
 
 			if (await HandleRequestAsync(requestTask, ErrorAction.Toast))
 			{
-				_model.Done = !_model.Done;
+				// A new model: the list item keeps the old one until the list has moved it out of its old section.
+				_model = new ToDoModel
+				{
+					ToDoId = _model.ToDoId,
+					Title = _model.Title,
+					Comment = _model.Comment,
+					Date = _model.Date,
+					HasTime = _model.HasTime,
+					Done = !_model.Done,
+					ModifiedDateTime = _model.ModifiedDateTime,
+					UserDisplayName = _model.UserDisplayName,
+					IsItemOwner = _model.IsItemOwner,
+					CreatedDateTime = _model.CreatedDateTime
+				};
 				AnalyticsHelper.TrackEvent(_model.Done ? "ToDo marked as done" : "ToDo marked as undone", _model.ToDoId);
 				Messenger.Publish(new ToDoCrudMessage(this, _model, null, CrudAction.Updated));
 				await NavigationService.Close(this, new ModalResult(ModalCloseType.Success, model: _model));
