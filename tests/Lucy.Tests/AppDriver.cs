@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using LucyApi;
@@ -51,10 +52,14 @@ namespace Lucy.Tests
         {
             _ = Server.Value;
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+            // One phone runs one app: the apps of earlier tests stop listening to the network.
+            typeof(Connectivity).GetField(nameof(Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             dataFolder ??= Path.Combine(Path.GetTempPath(), "lucy-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("LUCY_DATA", dataFolder);
 
             var output = new StringWriter();
+            // What the phone opens (browser, map, dialer) is printed too.
+            Console.SetOut(output);
             var driver = new AppDriver(new HostApp(output), output, dataFolder);
             await driver.Host.StartAsync();
             return driver;
@@ -77,11 +82,15 @@ namespace Lucy.Tests
         {
             var app = await StartAsync();
             await app.Do("do DoneCommand");
+            // The welcome screen checks the app version first (the phone shows it loading).
+            var welcome = await app.Screen<Lucy.Core.ViewModels.WelcomeViewModel>();
+            await Until(() => !welcome.IsLoading);
             await app.Do("do SignInCommand");
             await app.Do($"set Email {account.Email}");
             await app.Do($"set Password {account.Password}");
             await app.Do("do SignIn");
             await app.Screen<Lucy.Core.ViewModels.Home.HomeViewModel>();
+            await Until(() => app.Host.Presenter.Tabs.Count == 4, app.Output);
             return app;
         }
 

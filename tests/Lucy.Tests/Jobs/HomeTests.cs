@@ -250,8 +250,6 @@ namespace Lucy.Tests.Jobs
         [Fact]
         public async Task ConnectivityChangesArePublished()
         {
-            // A phone runs one app: forget the listeners of the apps that earlier tests started in this process.
-            typeof(Connectivity).GetField(nameof(Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             var app = await AppDriver.StartAsync();
             var published = new List<NetworkAccess>();
             using var token = app.Host.IoC.Resolve<IMvxMessenger>().Subscribe<ConnectivityChangedMessage>(m => published.Add(m.NetworkAccess), MvxReference.Strong);

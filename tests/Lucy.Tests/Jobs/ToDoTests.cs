@@ -29,24 +29,6 @@ namespace Lucy.Tests.Jobs
         private static List<string> Rows(IEnumerable<IToDoListItem> list) =>
             list.Select(t => t is ToDoListHeader h ? $"[{h.Type}]" : ((ToDoListItem)t).Title).ToList();
 
-        /// <summary>
-        /// Signed in as AppDriver.SignedInAsync does, once the welcome screen has done its checks (IsLoading): a check
-        /// that ends after the sign-in enters the app a second time, with a second tabs screen.
-        /// </summary>
-        private static async Task<AppDriver> SignedInAsync((string Email, string Password) account)
-        {
-            var app = await AppDriver.StartAsync();
-            await app.Do("do DoneCommand");
-            var welcome = await app.Screen<WelcomeViewModel>();
-            await AppDriver.Until(() => !welcome.IsLoading, app.Output);
-            await app.Do("do SignInCommand");
-            await app.Do($"set Email {account.Email}");
-            await app.Do($"set Password {account.Password}");
-            await app.Do("do SignIn");
-            await AppDriver.Until(() => app.Host.Presenter.Tabs.Count == 4, app.Output);
-            return app;
-        }
-
         private static async Task<ToDoViewModel> OpenToDosAsync(AppDriver app)
         {
             var home = await app.Screen<HomeViewModel>();
@@ -69,7 +51,7 @@ namespace Lucy.Tests.Jobs
         public async Task ToDosAreAddedMarkedDoneEditedDeletedAndRestored()
         {
             var account = AppDriver.NewAccount();
-            var app = await SignedInAsync(account);
+            var app = await AppDriver.SignedInAsync(account);
             var todos = AppDriver.Store.FamilyOf(AppDriver.Store.FindUser(account.Email)).ToDos;
             var list = await OpenToDosAsync(app);
 
@@ -120,7 +102,7 @@ namespace Lucy.Tests.Jobs
         [InlineData(true)]
         public async Task ClosingTheEditorOffersToReopenOnlyWhatWasTyped(bool unchanged)
         {
-            var app = await SignedInAsync(AppDriver.NewAccount());
+            var app = await AppDriver.SignedInAsync(AppDriver.NewAccount());
             await OpenToDosAsync(app);
             _ = app.Do("do AddCommand");
             await app.Screen<AddToDoViewModel>();
@@ -143,7 +125,7 @@ namespace Lucy.Tests.Jobs
         public async Task ReminderSwitchesRegisterPushTypesOrChangeTheHomeCards()
         {
             var account = AppDriver.NewAccount();
-            var app = await SignedInAsync(account);
+            var app = await AppDriver.SignedInAsync(account);
             var settings = app.Host.IoC.Resolve<ILocalSettings>();
             var home = await app.Screen<HomeViewModel>();
             await AppDriver.Until(() => home.IntroCards.OfType<WebshopIntroCard>().Any(), app.Output);
@@ -165,7 +147,7 @@ namespace Lucy.Tests.Jobs
         public async Task PushIsRegisteredAtHomeRefreshedByNotificationsAndUnregisteredOnSignOut()
         {
             var account = AppDriver.NewAccount();
-            var app = await SignedInAsync(account);
+            var app = await AppDriver.SignedInAsync(account);
             await AppDriver.Until(() => RegisteredTypes(account.Email, "ci").Contains(NotificationType.DiaperChanged), app.Output);
             Assert.Contains(NotificationType.ToDoCrud, RegisteredTypes(account.Email, "app"));
             Assert.DoesNotContain(NotificationType.DiaperChanged, RegisteredTypes(account.Email, "app"));
