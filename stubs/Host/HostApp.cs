@@ -11,6 +11,7 @@ using Braritra.Shared.AppState;
 using Braritra.Shared.Logging;
 using Braritra.Shared.Rest.Services;
 using Lucy.Core;
+using Lucy.Core.CI.ViewModels;
 using Lucy.Core.Common.Messages;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Services.Contacts;
@@ -18,6 +19,7 @@ using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Services.Misc;
 using Lucy.Core.Common.Services.Notifications;
+using Lucy.Core.Common.Utilities;
 using Lucy.Core.Services.Cache;
 using Lucy.Core.Services.Misc;
 using MvvmCross.Commands;
@@ -135,6 +137,14 @@ namespace Lucy.Host
             if (property?.CanWrite != true)
             {
                 Console.Out.WriteLine($"No property {path} to set here.");
+                return;
+            }
+
+            if (owner is TrackChangeViewModel trackChange && property.Name == nameof(TrackChangeViewModel.ChangeDateUtc))
+            {
+                // As TrackChangeView's date and time pickers: a local date and time, a future one brought back to now.
+                var picked = ((DateTime)Convert(text, typeof(DateTime))).ToUniversalTime();
+                trackChange.ChangeDateUtc = picked > DateTimeHelper.UtcNowRoundedToMinutes ? DateTimeHelper.UtcNowRoundedToMinutes : picked;
                 return;
             }
 
