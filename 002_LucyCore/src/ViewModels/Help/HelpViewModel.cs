@@ -72,6 +72,14 @@ namespace Lucy.Core.ViewModels.Help
 
         private IEnumerable<HelpSection> GetSections()
         {
+            yield return new HelpSection(Localization.Section1,
+                new HelpItem("faq_item", Localization.FAQ, OnQuestionsAnswers, ItemPlacement.First),
+                new HelpItem("how_to_use_item", Localization.HowToUseApp, OnHowToUse, ItemPlacement.Middle),
+                new HelpItem("troubleshoot_item", Localization.Troubleshoot, OnTroubleshoot, ItemPlacement.Last));
+            yield return new HelpSection(Localization.Section2,
+                new HelpItem("learn_more_item", Localization.LearnMore, _learnMoreService.ShowLearnMore, ItemPlacement.First),
+                new HelpItem("setup_item", Localization.SetupChangeIndicator, OnSetupChangeIndicator, ItemPlacement.Middle),
+                new HelpItem("instructions_item", Localization.InstructionsForUse, OnInstructions, ItemPlacement.Last));
             yield return PrepareSupportSection();
             yield return PrepareAboutSection();
         }
