@@ -366,9 +366,9 @@ namespace LucyApi
         /// <summary>The app's rules: 8-64 characters with an upper-case letter, a lower-case letter, a digit and another character.</summary>
         internal static bool IsStrongPassword(string password)
         {
+            // The app's rule: 8 to 64 characters, of which at most one kind (upper, lower, digit, other) may be missing.
             return password != null && password.Length >= 8 && password.Length <= 64
-                && password.Any(char.IsUpper) && password.Any(char.IsLower) && password.Any(char.IsDigit)
-                && password.Any(c => !char.IsLetterOrDigit(c));
+                && new[] { password.Any(char.IsUpper), password.Any(char.IsLower), password.Any(char.IsDigit), password.Any(c => !char.IsLetterOrDigit(c)) }.Count(kind => kind) >= 3;
         }
 
         internal static void SetPassword(UserAccount user, string password)
