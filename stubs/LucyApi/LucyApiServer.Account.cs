@@ -118,7 +118,7 @@ namespace LucyApi
                 Require(LucyStore.IsEmail(body.Username), "Username must be an e-mail address.");
                 Require(!string.IsNullOrWhiteSpace(body.Name), "Name is required.");
                 Require(!string.IsNullOrWhiteSpace(body.Country), "Country is required.");
-                Require(LucyStore.IsStrongPassword(body.Password), "The password needs 8-64 characters with an upper-case letter, a lower-case letter, a digit and a special character.");
+                Require(LucyStore.IsStrongPassword(body.Password), "The password needs 8-64 characters with three of: an upper-case letter, a lower-case letter, a digit, a special character.");
                 string email = LucyStore.NormalizeEmail(body.Username);
                 lock (store.Sync)
                 {
@@ -145,7 +145,7 @@ namespace LucyApi
             Map(app, store, "POST", "api/appuser/setnewpassword", false, async call =>
             {
                 var body = await call.Body<SetNewPasswordRequest>();
-                Require(LucyStore.IsStrongPassword(body.NewPassword), "The password needs 8-64 characters with an upper-case letter, a lower-case letter, a digit and a special character.");
+                Require(LucyStore.IsStrongPassword(body.NewPassword), "The password needs 8-64 characters with three of: an upper-case letter, a lower-case letter, a digit, a special character.");
                 string email = LucyStore.NormalizeEmail(body.Username);
                 lock (store.Sync)
                 {
@@ -221,7 +221,7 @@ namespace LucyApi
                         return Status(StatusCodes.Status403Forbidden);
                     }
 
-                    Require(LucyStore.IsStrongPassword(body.NewPassword), "The new password needs 8-64 characters with an upper-case letter, a lower-case letter, a digit and a special character.");
+                    Require(LucyStore.IsStrongPassword(body.NewPassword), "The new password needs 8-64 characters with three of: an upper-case letter, a lower-case letter, a digit, a special character.");
                     LucyStore.SetPassword(call.User, body.NewPassword);
                     return Ok();
                 }

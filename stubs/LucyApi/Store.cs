@@ -363,12 +363,11 @@ namespace LucyApi
             return !string.IsNullOrWhiteSpace(value) && PhonePattern.IsMatch(NormalizePhone(value));
         }
 
-        /// <summary>The app's rules: 8-64 characters with an upper-case letter, a lower-case letter, a digit and another character.</summary>
+        /// <summary>The app's rules (ValidationResultExtensions): 8-64 characters with three of the four kinds: an upper-case letter, a lower-case letter, a digit, another character.</summary>
         internal static bool IsStrongPassword(string password)
         {
             return password != null && password.Length >= 8 && password.Length <= 64
-                && password.Any(char.IsUpper) && password.Any(char.IsLower) && password.Any(char.IsDigit)
-                && password.Any(c => !char.IsLetterOrDigit(c));
+                && new[] { password.Any(char.IsUpper), password.Any(char.IsLower), password.Any(char.IsDigit), password.Any(c => !char.IsLetterOrDigit(c)) }.Count(k => k) >= 3;
         }
 
         internal static void SetPassword(UserAccount user, string password)

@@ -166,7 +166,7 @@ namespace Lucy.Core.ViewModels
 
                 IsLoading = false;
 
-                if (response.Error.GetType() == typeof(PreconditionFailedException))
+                if (response.Error?.GetType() == typeof(PreconditionFailedException))
                 {
                     DialogService.ShowUpdateRequiredAlert();
                 }

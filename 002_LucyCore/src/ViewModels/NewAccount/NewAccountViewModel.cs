@@ -11,7 +11,7 @@ using Lucy.Core.Common.ViewModels.Base;
 
 namespace Lucy.Core.ViewModels.NewAccount
 {
-    public class NewAccountViewModel : BaseViewModel<Username>
+    public class NewAccountViewModel : BaseViewModel<Username>, INewAccountViewModel
     {
         private readonly IUserService _userService;
         private readonly ILegalService _legalService;
