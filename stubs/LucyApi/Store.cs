@@ -363,10 +363,9 @@ namespace LucyApi
             return !string.IsNullOrWhiteSpace(value) && PhonePattern.IsMatch(NormalizePhone(value));
         }
 
-        /// <summary>The app's rules: 8-64 characters with an upper-case letter, a lower-case letter, a digit and another character.</summary>
+        /// <summary>The app's rules (ValidationResultExtensions): 8-64 characters with three of the four kinds: an upper-case letter, a lower-case letter, a digit, another character.</summary>
         internal static bool IsStrongPassword(string password)
         {
-            // The app's rule: 8 to 64 characters, of which at most one kind (upper, lower, digit, other) may be missing.
             return password != null && password.Length >= 8 && password.Length <= 64
                 && new[] { password.Any(char.IsUpper), password.Any(char.IsLower), password.Any(char.IsDigit), password.Any(c => !char.IsLetterOrDigit(c)) }.Count(kind => kind) >= 3;
         }
