@@ -31,7 +31,7 @@ namespace Lucy.Host
 {
     public class HostApp
     {
-        public const string Help = "show | set <Property> <value> | do <Command> [<List> <index> | <value>] | back | tab <index> | undo"
+        public const string Help = "show | set <Property> [<value> | <List> <index>] | do <Command> [<List> <index> | <value>] | back | tab <index> | undo"
             + " | background | foreground | offline | online | notify <NotificationType> | quit";
 
         public HostApp(System.IO.TextWriter output)
@@ -138,7 +138,9 @@ namespace Lucy.Host
                 return;
             }
 
-            property.SetValue(owner, Convert(text, property.PropertyType));
+            var words = text.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            var item = property.PropertyType != typeof(string) && words.Length == 2 && Find(words[0]) is IEnumerable;
+            property.SetValue(owner, item ? Find($"{words[0]}.{words[1]}") : Convert(text, property.PropertyType));
         }
 
         private async Task DoAsync(string path, string argument)

@@ -20,7 +20,7 @@ namespace Lucy.Core.CI.Validators
                .WithMessage(validationMessage)
                .Length(TransmitterCodeHelper.TransmitterCodeMaxLength)
                .WithMessage(Localization.TransmitterCodeLength)
-               .Matches("(?<=^.{8})\\d+$")
+               .Matches("^\\d+$")
                .WithMessage(Localization.OnlyDigits)
                .Must(code => TransmitterCodeHelper.IsTransmitterCodeValid(code))
                .WithMessage(Localization.InvalidTransmitterCode);

@@ -58,6 +58,9 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
 					case ProductFlowMode.ReplaceProductType:
 						await NavigationService.PopToRoot();
 						break;
+					case ProductFlowMode.TransmitterFlow:
+						await NavigationService.Navigate<Transmitter.ProductAddedViewModel>();
+						break;
 				}
 			}
 		}
