@@ -105,6 +105,8 @@ namespace Lucy.Tests.Jobs
             await app.Do("set TransmitterCode SN (21) 12AB 1234 5678 130");
             await app.Do("do NextCommand");
             Assert.Equal(Texts(app).ValidationErrors.OnlyDigits, codeScreen.TransmitterCodeErrorMessage);
+            await app.Do("set TransmitterCode SN (2");
+            Assert.Equal(Texts(app).ValidationErrors.EmptyTransmitterCode, codeScreen.TransmitterCodeErrorMessage);
             await app.Do("set TransmitterCode " + Typed(first));
             await Go<CodeRegisteredViewModel>(app, "do NextCommand");
             await Go<MenuViewModel>(app, "do SecondaryCommand");
