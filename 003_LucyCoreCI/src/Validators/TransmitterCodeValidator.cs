@@ -13,14 +13,14 @@ namespace Lucy.Core.CI.Validators
         {
             var validationMessage = Localization.EmptyTransmitterCode;
 
-            RuleFor(sender => sender.TransmitterCode.Substring(8).Replace(" ", ""))
+            RuleFor(sender => sender.TransmitterCode.Substring(System.Math.Min(8, sender.TransmitterCode.Length)).Replace(" ", ""))
                .NotNull()
                .WithMessage(validationMessage)
                .NotEmpty()
                .WithMessage(validationMessage)
                .Length(TransmitterCodeHelper.TransmitterCodeMaxLength)
                .WithMessage(Localization.TransmitterCodeLength)
-               .Matches("(?<=^.{8})\\d+$")
+               .Matches("^\\d+$")
                .WithMessage(Localization.OnlyDigits)
                .Must(code => TransmitterCodeHelper.IsTransmitterCodeValid(code))
                .WithMessage(Localization.InvalidTransmitterCode);
