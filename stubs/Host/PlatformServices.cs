@@ -13,6 +13,7 @@ using Lucy.Core.Common.Services.Contacts;
 using Lucy.Core.Common.Services.Misc;
 using Lucy.Core.Common.Services.Notifications;
 using Lucy.Core.Services.Misc;
+using Xamarin.Essentials;
 
 namespace Lucy.Host
 {
@@ -20,7 +21,20 @@ namespace Lucy.Host
     {
         public HttpMessageHandler CreateHttpMessageHandler()
         {
-            return new HttpClientHandler();
+            return new NetworkHandler { InnerHandler = new HttpClientHandler() };
+        }
+    }
+
+    /// <summary>
+    /// The phone's network as played by the `offline`/`online` commands: without network no request leaves the phone.
+    /// </summary>
+    public class NetworkHandler : DelegatingHandler
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            return Connectivity.NetworkAccess == NetworkAccess.None
+                ? throw new HttpRequestException("No network")
+                : base.SendAsync(request, cancellationToken);
         }
     }
 

@@ -77,6 +77,7 @@ namespace Lucy.Tests
         {
             var app = await StartAsync();
             await app.Do("do DoneCommand");
+            await Until(() => app.Top is Lucy.Core.ViewModels.WelcomeViewModel { IsLoading: false }, app.Output);
             await app.Do("do SignInCommand");
             await app.Do($"set Email {account.Email}");
             await app.Do($"set Password {account.Password}");

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Braritra.Shared.Localization;
 using Braritra.Shared.Logging;
@@ -9,6 +10,7 @@ using Lucy.Core.Common.Models.Presentation;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.ViewModels.Base;
 using Lucy.Core.Services.LucyApi;
+using Lucy.Core.Services.Notes;
 using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using Localization = Lucy.Core.Common.Services.Localization.Localization;
@@ -18,12 +20,13 @@ namespace Lucy.Core.ViewModels.Add
 	public class AddNoteViewModel : BaseInputModalViewModel<Note>
 	{
 		private readonly INotebookService _notebookService;
+		private readonly IOfflineNotesStorageService _offlineNotesStorageService;
 		private string _noteText;
 
 		public int MaxTextLength => 2000;
 
-		public AddNoteViewModel(INotebookService notebookService, IMvxMessenger messenger) : base(messenger) =>
-			(_notebookService, Localization) = (notebookService, ((ILocalizationService<LocalizationData>) LocalizationService).Localized.NewNote);
+		public AddNoteViewModel(INotebookService notebookService, IMvxMessenger messenger, IOfflineNotesStorageService offlineNotesStorageService) : base(messenger) =>
+			(_notebookService, _offlineNotesStorageService, Localization) = (notebookService, offlineNotesStorageService, ((ILocalizationService<LocalizationData>) LocalizationService).Localized.NewNote);
 
 		public Localization.NewNote Localization { get; }
 		public string Title { get; private set; }
@@ -37,6 +40,11 @@ namespace Lucy.Core.ViewModels.Add
 		{
 			var note = new Note(NoteText) {NoteId = EditedItem?.NoteId ?? 0};
 			ResponseData<CrudResult> result = null;
+			if (!IsEditMode && !NetworkConnectivityService.IsReachable)
+			{
+				await _offlineNotesStorageService.AddOfflineNoteAndSync(note, CancellationToken.None);
+				return true;
+			}
 
 			if (!await HandleRequestAsync(Task.Run(async () => { result = IsEditMode 
 							? await _notebookService.UpdateNoteAsync(note) 

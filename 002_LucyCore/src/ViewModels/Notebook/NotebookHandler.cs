@@ -71,15 +71,18 @@ namespace Lucy.Core.ViewModels.Notebook
 
             collection.AddRange(newListItems);
 
-            if (collection.OfType<NotebookSection>()
-                .Any(s => s.Date == newListItems.First().Date.Date))
+            foreach (var date in newListItems.Select(i => i.Date.Date).Distinct())
             {
-                return;
-            }
+                if (collection.OfType<NotebookSection>()
+                    .Any(s => s.Date == date))
+                {
+                    continue;
+                }
 
-            var section = new NotebookSection(newListItems.First().Date.Date, _localization);
-            var insertLocation = collection.Search(section, _itemComparer);
-            collection.Insert(insertLocation, section);
+                var section = new NotebookSection(date, _localization);
+                var insertLocation = collection.Search(section, _itemComparer);
+                collection.Insert(insertLocation, section);
+            }
         }
 
         public void UpdateItem(NoteModel model,
