@@ -11,6 +11,7 @@ using MvvmCross.Commands;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 using Lucy.Core.Validators;
+using Lucy.Core.Models;
 
 namespace Lucy.Core.ViewModels.FamilySetup
 {
@@ -48,6 +49,13 @@ namespace Lucy.Core.ViewModels.FamilySetup
 
         private async Task OnSubmit()
         {
+            var validationResult = new InvitationCodeValidator(LocalizationService).Validate(new InvitationCode(InvitationCode));
+            if (!validationResult.IsValid)
+            {
+                CodeErrorMessage = validationResult.Errors[0].ErrorMessage;
+                return;
+            }
+
             var getDataTask = Task.Run(async () => await _invitationService.ValidateInvitationCodeAsync(InvitationCode));
             if (!await HandleRequestAsync(getDataTask, ErrorAction.Alert))
             {

@@ -169,6 +169,7 @@ namespace Lucy.Core.ViewModels.LovedOne
 
             if (await HandleRequestAsync(_lovedOneService.CreateOrUpdateLovedOneAsync(model), ErrorAction.Alert))
             {
+                model.Photo = _originalModel?.Photo;
                 _originalModel = model;
                 return true;
             }
