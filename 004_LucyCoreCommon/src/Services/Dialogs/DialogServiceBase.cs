@@ -30,7 +30,7 @@ namespace Lucy.Core.Common.Services.Dialogs
 
         public async Task<bool> ShowAlert(string title, string message, string confirmationButtonText, bool closeButtonVisible = false, bool isDestructive = false)
         {
-            var result = await ShowGenericAlert(title, message, confirmationButtonText, closeButtonVisible: closeButtonVisible, isPrimaryDestructive: isDestructive);
+            var result = await ShowGenericAlert(title, message, confirmationButtonText ?? Localization.OK, closeButtonVisible: closeButtonVisible, isPrimaryDestructive: isDestructive);
             return result == DialogResult.PrimaryButton;
         }
 
