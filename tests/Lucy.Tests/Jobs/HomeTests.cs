@@ -53,7 +53,7 @@ namespace Lucy.Tests.Jobs
         /// <summary>Connects a new transmitter to the user's family, as the transmitter setup does.</summary>
         private static async Task<string> ConnectTransmitterAsync(AppDriver app)
         {
-            var code = "5555" + (Environment.ProcessId % 10000).ToString("D4") + Interlocked.Increment(ref _transmitters).ToString("D4");
+            var code = "55551" + (Environment.ProcessId % 1000).ToString("D3") + Interlocked.Increment(ref _transmitters).ToString("D4");
             Assert.True((await app.Host.IoC.Resolve<ITransmitterService>().ConnectTransmitterAsync(code)).IsSuccessful);
             return code;
         }
