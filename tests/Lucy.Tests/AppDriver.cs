@@ -115,12 +115,27 @@ namespace Lucy.Tests
 
         public static async Task Until(Func<bool> condition, string screen = null)
         {
-            for (var i = 0; i < 200 && !condition(); i++)
+            for (var i = 0; i < 200 && !Holds(condition); i++)
             {
                 await Task.Delay(50);
             }
 
             Assert.True(condition(), $"The app did not get there in 10 seconds.\n{screen}");
+        }
+
+        /// <summary>
+        /// Whether the condition holds; a screen read while the app changes it (on another thread) does not yet.
+        /// </summary>
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         private static WebApplication StartServer()
