@@ -307,13 +307,7 @@ namespace Lucy.Host
                 }
                 else if (propertyValue is IEnumerable list && depth < 3)
                 {
-                    var items = list.Cast<object>().ToList();
-                    text.AppendLine($"{indent}{property.Name} ({items.Count}):");
-                    for (var i = 0; i < items.Count; i++)
-                    {
-                        text.AppendLine($"{indent}  [{i}] {Summary(items[i])}");
-                        AppendLists(text, items[i], indent + "      ", depth + 1);
-                    }
+                    AppendItems(text, property.Name, list, indent, item => AppendLists(text, item, indent + "      ", depth + 1));
                 }
                 else if (propertyValue != null && !(propertyValue is ICommand) && depth < 2)
                 {
@@ -335,24 +329,34 @@ namespace Lucy.Host
             if (item is IEnumerable elements && depth < 3)
             {
                 // An item that is itself a list (a section of switches): its elements.
-                var inner = elements.Cast<object>().ToList();
-                for (var i = 0; i < inner.Count; i++)
-                {
-                    text.AppendLine($"{indent}[{i}] {Summary(inner[i])}");
-                }
+                AppendItems(text, null, elements, indent);
             }
 
             foreach (var property in ReadableProperties(item.GetType()).Where(p => !IsSimple(p.PropertyType)))
             {
                 if (Read(property, item) is IEnumerable list && depth < 3)
                 {
-                    var items = list.Cast<object>().ToList();
-                    text.AppendLine($"{indent}{property.Name} ({items.Count}):");
-                    for (var i = 0; i < items.Count; i++)
-                    {
-                        text.AppendLine($"{indent}  [{i}] {Summary(items[i])}");
-                    }
+                    AppendItems(text, property.Name, list, indent);
                 }
+            }
+        }
+
+        /// <summary>
+        /// A list's items with their indexes, under a line naming the list (when it has a name).
+        /// </summary>
+        private static void AppendItems(StringBuilder text, string name, IEnumerable list, string indent, Action<object> appendInside = null)
+        {
+            var items = list.Cast<object>().ToList();
+            if (name != null)
+            {
+                text.AppendLine($"{indent}{name} ({items.Count}):");
+                indent += "  ";
+            }
+
+            for (var i = 0; i < items.Count; i++)
+            {
+                text.AppendLine($"{indent}[{i}] {Summary(items[i])}");
+                appendInside?.Invoke(items[i]);
             }
         }
 

@@ -200,14 +200,14 @@ namespace LucyApi
                     var lovedOne = store.FamilyOf(call.User).LovedOne;
                     return Done(lovedOne == null
                         ? Status(StatusCodes.Status404NotFound)
-                        : Json(new LovedOneDto { Name = lovedOne.Name, About = lovedOne.About, Photo = lovedOne.Photo }));
+                        : Json(lovedOne));
                 }
             });
 
             // Photo null in the body leaves the stored photo alone (the app removes it with removephoto).
             Map(app, store, "POST", "api/lovedone/createorupdatelovedone", true, async call =>
             {
-                var body = await call.Body<LovedOneDto>();
+                var body = await call.Body<LovedOne>();
                 Require(!string.IsNullOrWhiteSpace(body.Name), "Name is required.");
                 Require(body.Photo == null || body.Photo.Length <= MaxPhotoBytes, "The photo may be 10 MB at most.");
                 lock (store.Sync)

@@ -250,13 +250,6 @@ namespace LucyApi
         public string UserCode { get; set; }
     }
 
-    public class LovedOneDto
-    {
-        public string Name { get; set; }
-        public string About { get; set; }
-        public byte[] Photo { get; set; }
-    }
-
     // ---- notebook and to-dos ----
 
     public class CrudResultDto

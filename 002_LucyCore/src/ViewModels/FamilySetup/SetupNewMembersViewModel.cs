@@ -264,7 +264,7 @@ namespace Lucy.Core.ViewModels.FamilySetup
         {
             if (SelectedInvitationType.InvitationType == InvitationType.Sms && !_legalService.IsCountryCodeNumberAllowed(InputData))
             {
-                await DialogService.ShowAlert(Localization.ForbiddenOperationDialogTitle, Localization.ForbiddenOperationDialogDescription, DialogsLocalization.OK);
+                await DialogService.ShowAlert(Localization.ForbiddenOperationDialogTitle, Localization.ForbiddenOperationDialogDescription);
                 return;
             }
 
