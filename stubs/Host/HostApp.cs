@@ -40,23 +40,48 @@ namespace Lucy.Host
         {
             Console = new HostConsole(output);
             Presenter = new ConsolePresenter(Console);
+            MainThread = new MainThread(ex => Console.Out.WriteLine($"[error] {ex.GetType().Name}: {ex.Message}"));
         }
 
         public HostConsole Console { get; }
 
         public ConsolePresenter Presenter { get; }
 
+        public MainThread MainThread { get; }
+
         public IMvxIoCProvider IoC { get; private set; }
 
         /// <summary>
-        /// Builds the app as the phone's setup does and runs the app start.
+        /// Builds the app as the phone's setup does and runs the app start, on the main thread.
         /// </summary>
         public Task StartAsync()
+        {
+            return MainThread.InvokeAsync(Start);
+        }
+
+        /// <summary>
+        /// The app ends: the work it still has for the main thread never runs.
+        /// </summary>
+        public void Stop()
+        {
+            MainThread.Stop();
+        }
+
+        /// <summary>
+        /// Runs one typed command on the main thread; false when the user quits.
+        /// </summary>
+        public Task<bool> ExecuteAsync(string line)
+        {
+            return MainThread.InvokeAsync(() => RunAsync(line));
+        }
+
+        private Task Start()
         {
             IoC = MvxIoCContainer.Initialize();
             IoC.RegisterSingleton<IMvxMessenger>(new MvxMessengerHub());
             IoC.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService(Presenter));
             IoC.RegisterSingleton(Console);
+            IoC.RegisterSingleton(MainThread);
 
             IoC.LazyConstructAndRegisterSingleton<IContactPickerService, HostContactPickerService>();
             IoC.LazyConstructAndRegisterSingleton<IDialogService, ConsoleDialogService>();
@@ -77,10 +102,7 @@ namespace Lucy.Host
             return IoC.Resolve<IMvxAppStart>().StartAsync();
         }
 
-        /// <summary>
-        /// Runs one typed command; false when the user quits.
-        /// </summary>
-        public async Task<bool> ExecuteAsync(string line)
+        private async Task<bool> RunAsync(string line)
         {
             var words = (line ?? string.Empty).Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             switch (words.FirstOrDefault()?.ToLowerInvariant())

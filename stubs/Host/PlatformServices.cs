@@ -19,22 +19,48 @@ namespace Lucy.Host
 {
     public class HttpMessageHandlerFactory : IHttpMessageHandlerFactory
     {
+        private readonly MainThread _mainThread;
+
+        public HttpMessageHandlerFactory(MainThread mainThread)
+        {
+            _mainThread = mainThread;
+        }
+
         public HttpMessageHandler CreateHttpMessageHandler()
         {
-            return new NetworkHandler { InnerHandler = new HttpClientHandler() };
+            return new NetworkHandler(_mainThread) { InnerHandler = new HttpClientHandler() };
         }
     }
 
     /// <summary>
-    /// The phone's network as played by the `offline`/`online` commands: without network no request leaves the phone.
+    /// The phone's network as played by the `offline`/`online` commands: without network no request leaves the phone,
+    /// nor does one of an app that has ended. The requests in flight count as the app's work.
     /// </summary>
     public class NetworkHandler : DelegatingHandler
     {
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        private readonly MainThread _mainThread;
+
+        public NetworkHandler(MainThread mainThread)
         {
-            return Connectivity.NetworkAccess == NetworkAccess.None
-                ? throw new HttpRequestException("No network")
-                : base.SendAsync(request, cancellationToken);
+            _mainThread = mainThread;
+        }
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            if (Connectivity.NetworkAccess == NetworkAccess.None || _mainThread.IsStopped)
+            {
+                throw new HttpRequestException("No network");
+            }
+
+            _mainThread.Begin();
+            try
+            {
+                return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+            }
+            finally
+            {
+                _mainThread.End();
+            }
         }
     }
 

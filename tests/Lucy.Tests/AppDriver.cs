@@ -25,6 +25,7 @@ namespace Lucy.Tests
     {
         private static readonly Lazy<WebApplication> Server = new Lazy<WebApplication>(StartServer);
         private static int _users;
+        private static AppDriver _current;
 
         private readonly StringWriter _output;
 
@@ -51,6 +52,13 @@ namespace Lucy.Tests
         public static async Task<AppDriver> StartAsync(string dataFolder = null)
         {
             _ = Server.Value;
+            if (_current != null)
+            {
+                // The app of the earlier start ends once it has finished what it was doing, as a phone's app is closed.
+                await _current.SettledAsync();
+                _current.Host.Stop();
+            }
+
             Connectivity.SetNetworkAccess(NetworkAccess.Internet);
             // One phone runs one app: the apps of earlier tests stop listening to the network.
             typeof(Connectivity).GetField(nameof(Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -61,6 +69,7 @@ namespace Lucy.Tests
             // What the phone opens (browser, map, dialer) is printed too.
             Console.SetOut(output);
             var driver = new AppDriver(new HostApp(output), output, dataFolder);
+            _current = driver;
             await driver.Host.StartAsync();
             return driver;
         }
@@ -91,7 +100,17 @@ namespace Lucy.Tests
             await app.Do("do SignIn");
             await app.Screen<Lucy.Core.ViewModels.Home.HomeViewModel>();
             await Until(() => app.Host.Presenter.Tabs.Count == 4, app.Output);
+            await app.SettledAsync();
             return app;
+        }
+
+        /// <summary>
+        /// Waits until the app has finished what the steps started: nothing left for its main thread, no request in flight.
+        /// </summary>
+        public async Task SettledAsync()
+        {
+            var settled = Host.MainThread.SettledAsync();
+            Assert.True(await Task.WhenAny(settled, Task.Delay(10000)) == settled, $"The app did not settle in 10 seconds.\n{Output}");
         }
 
         public Task Do(string line)
@@ -113,29 +132,35 @@ namespace Lucy.Tests
             return (T)Top;
         }
 
+        /// <summary>
+        /// Waits until the condition holds, read on the app's main thread as the phone's screen is.
+        /// </summary>
         public static async Task Until(Func<bool> condition, string screen = null)
         {
-            for (var i = 0; i < 200 && !Holds(condition); i++)
+            for (var i = 0; i < 200 && !await Holds(condition); i++)
             {
                 await Task.Delay(50);
             }
 
-            Assert.True(condition(), $"The app did not get there in 10 seconds.\n{screen}");
+            Assert.True(await _current.Host.MainThread.InvokeAsync(condition), $"The app did not get there in 10 seconds.\n{screen}");
         }
 
         /// <summary>
-        /// Whether the condition holds; a screen read while the app changes it (on another thread) does not yet.
+        /// Whether the condition holds; a screen that is not there yet (a list still empty) does not.
         /// </summary>
-        private static bool Holds(Func<bool> condition)
+        private static Task<bool> Holds(Func<bool> condition)
         {
-            try
+            return _current.Host.MainThread.InvokeAsync(() =>
             {
-                return condition();
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+                try
+                {
+                    return condition();
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            });
         }
 
         private static WebApplication StartServer()

@@ -143,8 +143,11 @@ namespace Lucy.Tests.Jobs
             app.Answer("1");
             await app.Do("do SecondaryCommand");
             var join = await app.Screen<JoinFamilyViewModel>();
-            join.InvitationCode = code;
-            await join.Submit.ExecuteAsync();
+            await app.Host.MainThread.InvokeAsync(() =>
+            {
+                join.InvitationCode = code;
+                return join.Submit.ExecuteAsync();
+            });
 
             Assert.Equal(Text(Texts(app).JoinFamily, error), join.CodeErrorMessage);
             Assert.Same(family, Store.FamilyOf(Store.FindUser(account.Email)));

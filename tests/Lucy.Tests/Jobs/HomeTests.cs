@@ -241,7 +241,7 @@ namespace Lucy.Tests.Jobs
             await app.Do("background");
             AppDriver.Store.ReportTransmitterReading(code, TransmitterStatus.Wet);
             AppDriver.Store.RecordIndicatorChange(code, DateTime.UtcNow);
-            await first.Host.IoC.Resolve<INotebookService>().SendNoteAsync(new Note("Slept well"));
+            await app.Host.IoC.Resolve<INotebookService>().SendNoteAsync(new Note("Slept well"));
             await app.Do("foreground");
 
             await AppDriver.Until(() => home.ChangeIndicatorSection.CurrentDiaperStatusText == "Wet" && history.IsRefreshButtonVisible && notebook.IsRefreshButtonVisible, app.Output);
