@@ -305,6 +305,10 @@ namespace Lucy.Host
                 {
                     text.AppendLine($"{indent}{property.Name}: {Format(propertyValue)}");
                 }
+                else if (propertyValue is byte[] bytes)
+                {
+                    text.AppendLine($"{indent}{property.Name}: {bytes.Length} bytes");
+                }
                 else if (propertyValue is IEnumerable list && depth < 3)
                 {
                     AppendItems(text, property.Name, list, indent, item => AppendLists(text, item, indent + "      ", depth + 1));

@@ -19,47 +19,51 @@ namespace Lucy.Host
             var host = new HostApp(Console.Out);
             Console.WriteLine($"Lucy on the console. Commands: {HostApp.Help}");
 
-            var changed = host.Presenter.Changed;
-            var running = host.StartAsync();
+            Task running = host.StartAsync();
+            Task<string> reading = null;
             while (true)
             {
-                // A command that opens a screen for a result runs on until that screen closes: show the screen once it settles.
-                if (await Task.WhenAny(running, host.Console.QuestionAsked, changed) == changed)
+                // Show the screen once the app has settled (a command that opens a screen for a result runs on until that screen closes).
+                await Task.WhenAny(host.MainThread.SettledAsync(), host.Console.QuestionAsked);
+                if (running is Task<bool> { IsCompletedSuccessfully: true, Result: false })
                 {
-                    await Task.WhenAny(running, host.Console.QuestionAsked, Task.Delay(1500));
+                    break;
                 }
 
+                var changed = host.Presenter.Changed;
                 if (!host.Console.IsWaitingForAnswer)
                 {
                     if (running.IsCompleted)
                     {
                         await Report(running);
+                        running = Task.CompletedTask;
                     }
 
-                    Console.Write(host.Presenter.Describe(host.Presenter.Top));
+                    Console.Write(await host.MainThread.InvokeAsync(() => host.Presenter.Describe(host.Presenter.Top)));
                     Console.Write("> ");
                 }
 
-                var line = await Console.In.ReadLineAsync();
+                reading ??= Task.Run(Console.In.ReadLine);
+                if (await Task.WhenAny(reading, changed) == changed)
+                {
+                    // The app changed the screen by itself (a sign-in at the start): show the screen it settles on.
+                    continue;
+                }
+
+                var line = await reading;
+                reading = null;
                 if (line == null)
                 {
                     break;
                 }
 
-                changed = host.Presenter.Changed;
                 if (host.Console.IsWaitingForAnswer)
                 {
                     host.Console.Answer(line);
                     continue;
                 }
 
-                var command = host.ExecuteAsync(line);
-                if (command.IsCompletedSuccessfully && !command.Result)
-                {
-                    break;
-                }
-
-                running = command;
+                running = host.ExecuteAsync(line);
             }
 
             Log.CloseAndFlush();
