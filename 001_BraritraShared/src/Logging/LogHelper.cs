@@ -8,7 +8,14 @@ namespace Braritra.Shared.Logging
     {
         private const string LogFileName = "log-.txt";
 
-        public static string LogFileDirectory => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "logs");
+        /// <summary>
+        /// In the app's own data folder: on the phone its local application data; here the one named by LUCY_DATA, as for its settings.
+        /// </summary>
+        public static string LogFileDirectory => Path.Combine(AppDataDirectory, "logs");
+
+        private static string AppDataDirectory => string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LUCY_DATA"))
+            ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
+            : Environment.GetEnvironmentVariable("LUCY_DATA");
 
         /// <summary>
         /// The path given to the rolling file sink, which inserts the date before the extension.

@@ -61,13 +61,13 @@ namespace Lucy.Tests.Jobs
         }
 
         [Fact]
-        public async Task SetUpFromTheCardToTheProductAdded()
+        public async Task SetUpFromTheCardToTheProductAddedAndChanged()
         {
             var account = AppDriver.NewAccount();
             var app = await AppDriver.SignedInAsync(account);
             var home = await app.Screen<HomeViewModel>();
             await AppDriver.Until(() => home.IntroCards.OfType<ChangeIndicatorIntroCard>().Any());
-            await home.IntroCards.OfType<ChangeIndicatorIntroCard>().First().SetupCommand.ExecuteAsync();
+            await app.Do($"do IntroCards.{home.IntroCards.ToList().FindIndex(c => c is ChangeIndicatorIntroCard)}.SetupCommand");
 
             await app.Screen<IndicatorVideoViewModel>();
             Assert.Equal(VideoUrls.SetupGateway, (await Go<SetupGatewayViewModel>(app, "do NextCommand")).VideoUrl);
@@ -93,7 +93,12 @@ namespace Lucy.Tests.Jobs
             var size = await PickProductAsync(app, 0, 1);
             await Go<ProductAddedViewModel>(app, "do AddProductCommand");
             Assert.Equal(size, FamilyOf(account.Email).Product.Size);
-            await Go<HomeViewModel>(app, "do PrimaryCommand");
+
+            // "Change product": another one is picked, and the set-up ends where it ends after the first.
+            await Go<FindProductViewModel>(app, "do SecondaryCommand");
+            var changed = await PickProductAsync(app, 0, 0);
+            await Go<HomeViewModel>(app, "do AddProductCommand");
+            Assert.Equal(changed, FamilyOf(account.Email).Product.Size);
         }
 
         [Fact]

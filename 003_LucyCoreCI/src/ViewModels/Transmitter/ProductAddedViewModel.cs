@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Lucy.Core.CI.ViewModels.ProductsSelection;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Utilities;
 
@@ -9,6 +10,11 @@ namespace Lucy.Core.CI.ViewModels.Transmitter
         protected override Task OnPrimaryAsync()
         {
             return NavigationService.PopToRoot();
+        }
+
+        protected override Task OnSecondaryAsync()
+        {
+            return NavigationService.Navigate<FindProductViewModel, ProductFlowMode>(ProductFlowMode.ReplaceProductType);
         }
         
         public override string SecondaryButtonText => LocalizationService.Localized.ProductAdded.SecondaryButtonText;
