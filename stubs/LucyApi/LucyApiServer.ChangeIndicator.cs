@@ -345,6 +345,45 @@ namespace LucyApi
                     return Done(Ok());
                 }
             });
+
+            // ---- api/device/: the transmitter's own calls (the hardware, not the app, so no bearer token) ----
+
+            Map(app, store, "POST", "api/device/reading", false, call => Device(call, code =>
+            {
+                Require(Enum.TryParse(call.Query("reading"), true, out TransmitterStatus reading), "reading must be a status, e.g. Dry, SomeUrine or Wet.");
+                try
+                {
+                    return store.ReportTransmitterReading(code, reading, Flag(call, "batteryFlat"));
+                }
+                catch (ArgumentException ex)
+                {
+                    throw new BadRequestException(ex.Message);
+                }
+            }));
+
+            Map(app, store, "POST", "api/device/online", false, call => Device(call, code =>
+                store.SetTransmitterOnline(code, Flag(call, "online") ?? throw new BadRequestException("online (true or false) is required."))));
+
+            Map(app, store, "POST", "api/device/change", false, call => Device(call, code =>
+            {
+                Require(DateTime.TryParse(call.Query("time"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var time), "time must be a date and time, e.g. 2026-12-11T10:30.");
+                return store.RecordIndicatorChange(code, time) != null;
+            }));
+        }
+
+        /// <summary>A call of the transmitter named by "transmitter" (its 12 digits): 404 when no family has it.</summary>
+        private static Task<IResult> Device(ApiCall call, Func<string, bool> report)
+        {
+            string code = call.Query("transmitter")?.Trim();
+            Require(!string.IsNullOrEmpty(code), "transmitter (its 12 digits) is required.");
+            return Done(report(code) ? Ok() : Error(StatusCodes.Status404NotFound, "not_found", "No family has this transmitter."));
+        }
+
+        private static bool? Flag(ApiCall call, string name)
+        {
+            string value = call.Query(name);
+            Require(value == null || bool.TryParse(value, out _), $"{name} must be true or false.");
+            return value == null ? (bool?)null : bool.Parse(value);
         }
 
         private static IResult SetChangeDeleted(LucyStore store, ApiCall call, int id, bool deleted)

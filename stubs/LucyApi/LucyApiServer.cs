@@ -137,11 +137,11 @@ namespace LucyApi
             return JsonConvert.DeserializeObject<ReferenceData>(json, JsonSettings);
         }
 
-        /// <summary>Every request: X-API-VERSION must be the supported version (else 412); errors become JSON; one log line.</summary>
+        /// <summary>Every request of the app: X-API-VERSION must be the supported version (else 412); errors become JSON; one log line.</summary>
         private static async Task CheckVersionAndLog(LucyStore store, HttpContext context, RequestDelegate next)
         {
             string version = context.Request.Headers["X-API-VERSION"].ToString().Trim();
-            if (version != store.ApiVersion)
+            if (version != store.ApiVersion && !context.Request.Path.StartsWithSegments("/api/device"))
             {
                 context.Response.StatusCode = StatusCodes.Status412PreconditionFailed;
             }
