@@ -238,7 +238,7 @@ namespace Lucy.Tests.Jobs
             await AppDriver.Until(() => Layout(team) == "Members: Anna Jansen, Bob Bakker");
             family.MemberIds.Remove(bob.Id);
             await app.Do($"notify {notification}");
-            await Task.Delay(300);
+            await app.SettledAsync();
 
             await AppDriver.Until(() => Layout(team) == (refreshes ? string.Empty : "Members: Anna Jansen, Bob Bakker"));
         }

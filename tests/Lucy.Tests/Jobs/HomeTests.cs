@@ -276,6 +276,8 @@ namespace Lucy.Tests.Jobs
             await app.Do("tab 1");
             await app.Do("do RetrieveDataCommand");
             await AppDriver.Until(() => home.ChangeIndicatorSection.CurrentDiaperStatusText == "Wet", app.Output);
+            // The ten seconds count from the end of Home's refresh, which goes on after the status is shown.
+            await app.SettledAsync();
 
             AppDriver.Store.RecordIndicatorChange(code, DateTime.UtcNow);
             await Task.Delay(TimeSpan.FromSeconds(10));
