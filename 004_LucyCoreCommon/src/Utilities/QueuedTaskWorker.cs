@@ -17,13 +17,17 @@ namespace Lucy.Core.Common.Utilities
         {
             lock (_lock)
             {
-                _queue = _queue.ContinueWith(_ => Run(task)).Unwrap();
+                _queue = RunAfter(_queue, task);
                 return _queue;
             }
         }
 
-        private async Task Run(Func<Task<T>> task)
+        /// <summary>
+        /// Runs the task once the one before it has ended, on the caller's thread (the main thread), where TaskFinished is raised too.
+        /// </summary>
+        private async Task RunAfter(Task previous, Func<Task<T>> task)
         {
+            await previous;
             QueuedTaskResult<T> result;
             try
             {
