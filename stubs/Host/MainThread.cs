@@ -27,7 +27,7 @@ namespace Lucy.Host
             _thread.Start();
         }
 
-        public bool IsCurrent => Thread.CurrentThread == _thread;
+        private bool IsCurrent => Thread.CurrentThread == _thread;
 
         public bool IsStopped => _stopped;
 
@@ -61,22 +61,10 @@ namespace Lucy.Host
         }
 
         /// <summary>
-        /// Runs the work on the main thread (at once when called there) and completes with it.
+        /// Runs the work on the main thread and completes with it.
         /// </summary>
         public Task<T> InvokeAsync<T>(Func<Task<T>> work)
         {
-            if (IsCurrent)
-            {
-                try
-                {
-                    return work();
-                }
-                catch (Exception ex)
-                {
-                    return Task.FromException<T>(ex);
-                }
-            }
-
             var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
             Post(async _ =>
             {

@@ -382,8 +382,13 @@ namespace LucyApi
         private static bool? Flag(ApiCall call, string name)
         {
             string value = call.Query(name);
-            Require(value == null || bool.TryParse(value, out _), $"{name} must be true or false.");
-            return value == null ? (bool?)null : bool.Parse(value);
+            if (value == null)
+            {
+                return null;
+            }
+
+            Require(bool.TryParse(value, out bool flag), $"{name} must be true or false.");
+            return flag;
         }
 
         private static IResult SetChangeDeleted(LucyStore store, ApiCall call, int id, bool deleted)

@@ -13,9 +13,14 @@ namespace Braritra.Shared.Logging
         /// </summary>
         public static string LogFileDirectory => Path.Combine(AppDataDirectory, "logs");
 
-        private static string AppDataDirectory => string.IsNullOrEmpty(Environment.GetEnvironmentVariable("LUCY_DATA"))
-            ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)
-            : Environment.GetEnvironmentVariable("LUCY_DATA");
+        private static string AppDataDirectory
+        {
+            get
+            {
+                var folder = Environment.GetEnvironmentVariable("LUCY_DATA");
+                return string.IsNullOrEmpty(folder) ? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) : folder;
+            }
+        }
 
         /// <summary>
         /// The path given to the rolling file sink, which inserts the date before the extension.
