@@ -62,7 +62,7 @@ namespace Lucy.Droid.Common.Services
                 dialog.SecondaryButtonAction = () => { tcs.SetResult(DialogResult.SecondaryButton); };
                 dialog.CloseAction = () => { tcs.SetResult(DialogResult.CloseButton); };
                 dialog.Show();
-            });
+            }, () => tcs.SetResult(DialogResult.CloseButton));
             return tcs.Task;
         }
 
@@ -116,7 +116,7 @@ namespace Lucy.Droid.Common.Services
                 };
                 dialog.Show();
 
-            });
+            }, () => tcs.SetResult(DialogResult.CloseButton));
             return tcs.Task;
         }
 
@@ -160,7 +160,7 @@ namespace Lucy.Droid.Common.Services
                 dialog.SecondaryButtonAction = () => { tcs.SetResult(DialogResult.SecondaryButton); };
                 dialog.CloseAction = () => { tcs.SetResult(DialogResult.CloseButton); };
                 dialog.Show();
-            });
+            }, () => tcs.SetResult(DialogResult.CloseButton));
             
             var dialogResult = await tcs.Task;
             return dialogResult == DialogResult.PrimaryButton;
@@ -184,12 +184,13 @@ namespace Lucy.Droid.Common.Services
             });
         }
 
-        private static void ShowInMainThread(Action<Activity> task)
+        private static void ShowInMainThread(Action<Activity> task, Action noActivity = null)
         {
             var activity = MvvmCross.Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
             if (activity == null || activity.IsDestroyed)
             {
+                noActivity?.Invoke();
                 return;
             }
 

@@ -43,7 +43,7 @@ namespace Lucy.Droid.AndroidAdapters
                 case NotebookType.Note:
                     return new NoteViewHolder(view, bindingContext);
                 default:
-                    return base.OnCreateViewHolder(parent, layout);
+                    return base.OnCreateViewHolder(parent, viewTypeIndex);
             }
         }
 

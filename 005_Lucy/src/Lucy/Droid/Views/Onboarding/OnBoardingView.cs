@@ -30,8 +30,11 @@ namespace Lucy.Droid.Views.Onboarding
             SetStatusBarBackground(_defaultStatusBarColor);
             Title = null;
 
-            var fragment = new OnboardingRootView { DataContext = ViewModel };
-            SupportFragmentManager.BeginTransaction().Add(Resource.Id.fragmentHostViewContainer, fragment).Commit();
+            if (bundle == null)
+            {
+                var fragment = new OnboardingRootView { DataContext = ViewModel };
+                SupportFragmentManager.BeginTransaction().Add(Resource.Id.fragmentHostViewContainer, fragment).Commit();
+            }
         }
     }
 

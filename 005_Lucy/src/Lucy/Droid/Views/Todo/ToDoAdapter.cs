@@ -21,7 +21,7 @@ namespace Lucy.Droid.Views.Todo
             return itemType switch
             {
                 ToDoItemType.ToDo => new ToDoViewHolder(view, context),
-                _ => base.OnCreateViewHolder(parent, itemId),
+                _ => base.OnCreateViewHolder(parent, viewTypeIndex),
             };
         }
 

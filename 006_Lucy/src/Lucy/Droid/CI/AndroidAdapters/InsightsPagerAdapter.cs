@@ -49,6 +49,7 @@ namespace Lucy.Droid.CI.AndroidAdapters
         protected InsightsPagerAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(
             javaReference, transfer)
         {
+            FragmentsInfo = new List<MvxContextedPagerInfo>();
             _activityType = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity.GetType();
         }
 

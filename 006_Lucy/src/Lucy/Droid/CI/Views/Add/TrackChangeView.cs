@@ -63,7 +63,7 @@ namespace Lucy.Droid.CI.Views.Add
                 _dateContent.Enabled = CanChangeDate;
                 UpdateDateTimePicker(_dateContent);
                 UpdateDateTimePicker(_timeContent);
-                View.RequestLayout();
+                View?.RequestLayout();
             }
         }
 

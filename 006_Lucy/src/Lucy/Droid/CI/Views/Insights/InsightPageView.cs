@@ -65,7 +65,7 @@ namespace Lucy.Droid.CI.Views.Insights
         public MvxBasePresentationAttribute PresentationAttribute(MvxViewModelRequest request)=> new MvxTabLayoutPresentationAttribute()
         {
             ViewPagerResourceId = Resource.Id.viewpager,
-            FragmentHostViewType = typeof(TabsRootViewModel)
+            FragmentHostViewType = typeof(InsightsView)
         };
         
         void CreateInsightsBars()
@@ -74,6 +74,7 @@ namespace Lucy.Droid.CI.Views.Insights
             barsHolder.WeightSum = Items.Count;
             
             _barList.Clear();
+            barsHolder.RemoveAllViews();
             
             foreach (var item in Items)
             {

@@ -33,7 +33,7 @@ namespace Lucy.Droid.CI.Views.Insights
         protected ConfigurableViewPager _pager;
         protected ImageView _prev;
         
-        private static DiaperChangeAdapter _diaperChangeAdapter;
+        private DiaperChangeAdapter _diaperChangeAdapter;
 
         private TextView _changesCount;
         private TextView _changesTitle;

@@ -52,6 +52,7 @@ namespace Lucy.Droid.CI.Views.Menu.ProductsSelection
                 _dataContext = value;
                 if (_dataContext == null)
                     return;
+                BindingContext?.ClearAllBindings();
                 BindingContext = new MvxBindingContext { DataContext = _dataContext };
                 SetupBindings();
             }
