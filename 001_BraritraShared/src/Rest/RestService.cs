@@ -230,28 +230,28 @@ namespace Braritra.Shared.Rest
             }
         }
 
-        protected virtual Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content, bool authorized, TryGetResultFunc<T> parser = null, CancellationToken token = default)
+        protected virtual async Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content, bool authorized, TryGetResultFunc<T> parser = null, CancellationToken token = default)
         {
-            var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return SendRequestAsync(t => RequestTaskAsync(method, requestUri, content, authorized, parser, t), cancellationSource.Token);
+            using var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await SendRequestAsync(t => RequestTaskAsync(method, requestUri, content, authorized, parser, t), cancellationSource.Token);
         }
 
-        protected virtual Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized, CancellationToken token = default)
+        protected virtual async Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized, CancellationToken token = default)
         {
-            var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return SendRequestAsync(t => RequestTaskAsync(method, requestUri, content, authorized, t), cancellationSource.Token);
+            using var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await SendRequestAsync(t => RequestTaskAsync(method, requestUri, content, authorized, t), cancellationSource.Token);
         }
 
-        protected virtual Task<ResponseData<IList<T>>> SendCachedAppendingAsync<T>(string requestUri, string key, TimeSpan expiration, TryGetResultFunc<IList<T>> parser = null, CancellationToken token = default)
+        protected virtual async Task<ResponseData<IList<T>>> SendCachedAppendingAsync<T>(string requestUri, string key, TimeSpan expiration, TryGetResultFunc<IList<T>> parser = null, CancellationToken token = default)
         {
-            var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return GetCachedByAppendingAsync(t => RequestTaskAsync(HttpMethod.Get, requestUri, null, true, parser, t), key, expiration, cancellationSource.Token);
+            using var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await GetCachedByAppendingAsync(t => RequestTaskAsync(HttpMethod.Get, requestUri, null, true, parser, t), key, expiration, cancellationSource.Token);
         }
 
-        protected virtual Task<ResponseData<T>> SendCachedAsync<T>(string requestUri, string key, TimeSpan expiration, bool force, TryGetResultFunc<T> parser = null, CancellationToken token = default)
+        protected virtual async Task<ResponseData<T>> SendCachedAsync<T>(string requestUri, string key, TimeSpan expiration, bool force, TryGetResultFunc<T> parser = null, CancellationToken token = default)
         {
-            var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return GetCachedAsync(t => RequestTaskAsync(HttpMethod.Get, requestUri, null, true, parser, t), key, expiration, force, cancellationSource.Token);
+            using var cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await GetCachedAsync(t => RequestTaskAsync(HttpMethod.Get, requestUri, null, true, parser, t), key, expiration, force, cancellationSource.Token);
         }
 
         protected async Task<HttpResponseMessage> SendRequestAsync(HttpRequestMessage request, CancellationToken cancellationToken = default)

@@ -256,16 +256,16 @@ namespace Braritra.Shared.Rest
             throw new ForbiddenException("New access token did not work", unauthorizedException);
         }
 
-        protected virtual Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content = null, bool authorized = false, TryGetResultFunc<T> responseHandler = null, CancellationToken token = default)
+        protected virtual async Task<ResponseData<T>> SendAsync<T>(HttpMethod method, string requestUri, object content = null, bool authorized = false, TryGetResultFunc<T> responseHandler = null, CancellationToken token = default)
         {
-            var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, responseHandler, t), cts.Token);
+            using var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, responseHandler, t), cts.Token);
         }
 
-        protected virtual Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized = false, CancellationToken token = default)
+        protected virtual async Task<ResponseData> SendAsync(HttpMethod method, string requestUri, object content, bool authorized = false, CancellationToken token = default)
         {
-            var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
-            return SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, t), cts.Token);
+            using var cts = CancellationTokenSource.CreateLinkedTokenSource(CancellationSource.Token, token);
+            return await SendRequestAsync(t => RequestTask(method, requestUri, content, authorized, t), cts.Token);
         }
 
         protected async Task<HttpResponseMessage> SendRequestAsync(HttpRequestMessage request, CancellationToken token = default)

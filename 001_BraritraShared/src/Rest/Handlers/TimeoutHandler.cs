@@ -11,7 +11,7 @@ namespace Braritra.Shared.Rest.Handlers
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
-            var cts = GetCancellationTokenSource(request, cancellationToken);
+            using var cts = GetCancellationTokenSource(request, cancellationToken);
             return await base.SendAsync(request, (cts != null) ? cts.Token : cancellationToken);
         }
 
