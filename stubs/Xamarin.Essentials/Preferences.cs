@@ -73,7 +73,7 @@ namespace Xamarin.Essentials
             }
         }
 
-        private static string FilePath()
+        internal static string FilePath(string fileName = FileName)
         {
             var folder = Environment.GetEnvironmentVariable("LUCY_DATA");
             if (string.IsNullOrEmpty(folder))
@@ -81,12 +81,12 @@ namespace Xamarin.Essentials
                 folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Lucy");
             }
 
-            return Path.Combine(folder, FileName);
+            return Path.Combine(folder, fileName);
         }
 
-        private static Dictionary<string, string> Load()
+        internal static Dictionary<string, string> Load(string fileName = FileName)
         {
-            var path = FilePath();
+            var path = FilePath(fileName);
             if (!File.Exists(path))
             {
                 return new Dictionary<string, string>();
@@ -104,14 +104,25 @@ namespace Xamarin.Essentials
             }
         }
 
-        private static void Save(Dictionary<string, string> values)
+        /// <summary>Writes the values; a file made here gets the given mode (the umask's default when none).</summary>
+        internal static void Save(Dictionary<string, string> values, string fileName = FileName, UnixFileMode? mode = null)
         {
-            var path = FilePath();
+            var path = FilePath(fileName);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
 
             // Written beside and moved over, so a crash mid-write leaves the old file.
             var temporaryPath = path + ".tmp";
-            File.WriteAllText(temporaryPath, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
+            var options = new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write };
+            if (mode != null)
+            {
+                options.UnixCreateMode = mode;
+            }
+
+            using (var writer = new StreamWriter(temporaryPath, options))
+            {
+                writer.Write(JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
+            }
+
             File.Move(temporaryPath, path, true);
         }
     }

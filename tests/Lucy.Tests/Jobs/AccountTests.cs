@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Braritra.Shared.Rest.Exceptions;
@@ -144,6 +145,7 @@ namespace Lucy.Tests.Jobs
             var account = AppDriver.NewAccount();
             var app = await AppDriver.SignedInAsync(account);
             var token = app.Host.IoC.Resolve<ISecurityManager>().User.Identity.AccessToken;
+            Assert.DoesNotContain(token, File.ReadAllText(Path.Combine(app.DataFolder, "preferences.json")));
             AppDriver.Store.ExpireAccessTokens();
             if (refreshRefused)
             {

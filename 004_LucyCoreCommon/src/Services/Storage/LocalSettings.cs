@@ -6,44 +6,58 @@ using Xamarin.Essentials;
 namespace Lucy.Core.Common.Services.Storage
 {
     /// <summary>
-    /// Keeps the local settings in the phone's preferences, so that they survive a restart.
+    /// Keeps the local settings in the phone's preferences, and the signed-in user's tokens in its secure storage,
+    /// so that they survive a restart.
     /// </summary>
     public class LocalSettings : ILocalSettings
     {
         private const string IdentityPrefix = "Identity.";
 
-        public Task<LocalIdentity> GetIdentityAsync()
+        public async Task<LocalIdentity> GetIdentityAsync()
         {
             var userName = Preferences.Get(IdentityPrefix + nameof(LocalIdentity.UserName), null);
             if (userName == null)
             {
-                return Task.FromResult<LocalIdentity>(null);
+                return null;
             }
 
-            return Task.FromResult(new LocalIdentity
+            return new LocalIdentity
             {
                 UserName = userName,
-                IdToken = Preferences.Get(IdentityPrefix + nameof(LocalIdentity.IdToken), null),
-                AccessToken = Preferences.Get(IdentityPrefix + nameof(LocalIdentity.AccessToken), null),
-                RefreshToken = Preferences.Get(IdentityPrefix + nameof(LocalIdentity.RefreshToken), null)
-            });
+                IdToken = await SecureStorage.GetAsync(IdentityPrefix + nameof(LocalIdentity.IdToken)),
+                AccessToken = await SecureStorage.GetAsync(IdentityPrefix + nameof(LocalIdentity.AccessToken)),
+                RefreshToken = await SecureStorage.GetAsync(IdentityPrefix + nameof(LocalIdentity.RefreshToken))
+            };
         }
 
-        public Task SetIdentityAsync(LocalIdentity identity)
+        public async Task SetIdentityAsync(LocalIdentity identity)
         {
-            Preferences.Set(IdentityPrefix + nameof(LocalIdentity.IdToken), identity.IdToken);
-            Preferences.Set(IdentityPrefix + nameof(LocalIdentity.AccessToken), identity.AccessToken);
-            Preferences.Set(IdentityPrefix + nameof(LocalIdentity.RefreshToken), identity.RefreshToken);
+            await SetSecureAsync(IdentityPrefix + nameof(LocalIdentity.IdToken), identity.IdToken);
+            await SetSecureAsync(IdentityPrefix + nameof(LocalIdentity.AccessToken), identity.AccessToken);
+            await SetSecureAsync(IdentityPrefix + nameof(LocalIdentity.RefreshToken), identity.RefreshToken);
             Preferences.Set(IdentityPrefix + nameof(LocalIdentity.UserName), identity.UserName);
-            return Task.CompletedTask;
         }
 
         public void ClearIdentity()
         {
             Preferences.Remove(IdentityPrefix + nameof(LocalIdentity.UserName));
-            Preferences.Remove(IdentityPrefix + nameof(LocalIdentity.IdToken));
-            Preferences.Remove(IdentityPrefix + nameof(LocalIdentity.AccessToken));
-            Preferences.Remove(IdentityPrefix + nameof(LocalIdentity.RefreshToken));
+            SecureStorage.Remove(IdentityPrefix + nameof(LocalIdentity.IdToken));
+            SecureStorage.Remove(IdentityPrefix + nameof(LocalIdentity.AccessToken));
+            SecureStorage.Remove(IdentityPrefix + nameof(LocalIdentity.RefreshToken));
+        }
+
+        /// <summary>
+        /// Secure storage holds no null: a token that is not there is removed.
+        /// </summary>
+        private static Task SetSecureAsync(string key, string value)
+        {
+            if (value == null)
+            {
+                SecureStorage.Remove(key);
+                return Task.CompletedTask;
+            }
+
+            return SecureStorage.SetAsync(key, value);
         }
 
         public bool OnboardingDone

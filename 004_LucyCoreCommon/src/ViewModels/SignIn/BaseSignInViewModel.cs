@@ -61,6 +61,7 @@ namespace Lucy.Core.Common.ViewModels.SignIn
 				if (!validationResult.IsSuccessful)
 				{
 					signInException = validationResult.Error;
+					IsLoading = false;
 				}
 			}
 			catch (Exception e)
