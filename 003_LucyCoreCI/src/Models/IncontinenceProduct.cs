@@ -19,6 +19,7 @@ namespace Lucy.Core.CI.Models
         private readonly ProductFamily _productFamily;
         private readonly Product _product;
         private readonly ProductSize _productSize;
+        private readonly IncontinenceProductModel _model;
 
         private ILocalizationService _localizationService;
         private ILanguagePickerService _languagePickerService;
@@ -59,6 +60,7 @@ namespace Lucy.Core.CI.Models
         {
             Initialize();
 
+            _model = model;
             Id = model.ProductId;
 
             StripLength = model.StripLength;
@@ -106,7 +108,7 @@ namespace Lucy.Core.CI.Models
 
         public IncontinenceProductModel GetModel()
         {
-            return new IncontinenceProductModel
+            return _model ?? new IncontinenceProductModel
             {
                 ProductId = Id ?? 0,
                 MarketCode = _market.MarketType,

@@ -13,7 +13,7 @@ namespace Lucy.Core.CI.Validators
         {
             var validationMessage = Localization.EmptyTransmitterCode;
 
-            RuleFor(sender => sender.TransmitterCode.Substring(System.Math.Min(8, sender.TransmitterCode.Length)).Replace(" ", ""))
+            RuleFor(sender => sender.TransmitterCode == null ? null : sender.TransmitterCode.Substring(System.Math.Min(8, sender.TransmitterCode.Length)).Replace(" ", ""))
                .NotNull()
                .WithMessage(validationMessage)
                .NotEmpty()

@@ -138,9 +138,12 @@ namespace Lucy.Core.CI.ViewModels
            IsLoading = true;
 
             var transmitterStatusResult = await _transmitterService.GetStatusAsync();
-            _lucyContext.GatewayCode = transmitterStatusResult.Value?.GatewayProductCode;
-            _lucyContext.TransmitterCode = TransmitterCodeHelper.GetTransmitterCodeWithChecksum(transmitterStatusResult.Value?.TransmitterProductCode);
-            _lucyContext.HasSelectedProduct = transmitterStatusResult.Value?.HasProduct ?? false;
+            if (transmitterStatusResult.IsSuccessful)
+            {
+                _lucyContext.GatewayCode = transmitterStatusResult.Value?.GatewayProductCode;
+                _lucyContext.TransmitterCode = TransmitterCodeHelper.GetTransmitterCodeWithChecksum(transmitterStatusResult.Value?.TransmitterProductCode);
+                _lucyContext.HasSelectedProduct = transmitterStatusResult.Value?.HasProduct ?? false;
+            }
 
             await RaisePropertyChanged(nameof(ChangeIndicatorAvailable));
             await RaisePropertyChanged(nameof(TransmitterCode));

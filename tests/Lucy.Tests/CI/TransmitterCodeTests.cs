@@ -35,13 +35,14 @@ namespace Lucy.Tests.CI
         }
 
         [Theory]
+        [InlineData(null, nameof(Localization.ValidationErrors.EmptyTransmitterCode))]
         [InlineData("", nameof(Localization.ValidationErrors.EmptyTransmitterCode))]
         [InlineData("1234 5678 9012", nameof(Localization.ValidationErrors.TransmitterCodeLength))]
         [InlineData("1234 5678 90AB 123", nameof(Localization.ValidationErrors.OnlyDigits))]
         [InlineData("1234 1234 5678 000", nameof(Localization.ValidationErrors.InvalidTransmitterCode))]
         public void BrokenCodeShowsItsRule(string typed, string expectedText)
         {
-            var result = new TransmitterCodeValidator(Texts).Validate(new Code(Prefix + typed));
+            var result = new TransmitterCodeValidator(Texts).Validate(new Code(typed == null ? null : Prefix + typed));
 
             Assert.False(result.IsValid);
             Assert.Equal(typeof(Localization.ValidationErrors).GetProperty(expectedText).GetValue(Texts.Localized.ValidationErrors), result.Errors[0].ErrorMessage);

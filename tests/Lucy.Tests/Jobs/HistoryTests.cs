@@ -140,6 +140,26 @@ namespace Lucy.Tests.Jobs
             Assert.True(history.CanMoveNext);
             history.MoveNext();
             await AppDriver.Until(() => history.ChangesCount == 2 && !history.CanMoveNext);
+
+            // Swiped back to this week while an older week still loads: each week keeps its own changes.
+            var older = await app.Host.MainThread.InvokeAsync(async () =>
+            {
+                history.MovePrevious();
+                history.MovePrevious();
+                while (!history.CurrentPage.IsLoading)
+                {
+                    await Task.Yield();
+                }
+
+                var loading = history.CurrentPage;
+                history.MoveNext();
+                history.MoveNext();
+                return loading;
+            });
+            await AppDriver.Until(() => older.IsInitialized || history.ChangesCount != 2, app.Output);
+            await app.SettledAsync();
+            Assert.Equal(2, history.ChangesCount);
+            Assert.Equal(3, history.FilteredDiaperChangeItems.Count);
         }
 
         [Fact]

@@ -118,6 +118,15 @@ namespace Lucy.Tests.Jobs
 
             var hardware = await Go<HardwareInfoViewModel>(app, "do Items.1.Items.0.ItemTapCommand");
             await AppDriver.Until(() => hardware.TransmitterCode == TransmitterCodeHelper.GetTransmitterCodeWithChecksum(first));
+
+            // Without the network the status can't be read: the screen keeps the transmitter it knows.
+            await Go<MenuViewModel>(app, "back");
+            await app.Do("offline");
+            hardware = await Go<HardwareInfoViewModel>(app, "do Items.1.Items.0.ItemTapCommand");
+            await app.SettledAsync();
+            await app.Do("online");
+            Assert.Contains("[toast]", app.Output);
+            Assert.Equal(TransmitterCodeHelper.GetTransmitterCodeWithChecksum(first), hardware.TransmitterCode);
             var second = NewDigits();
             await Go<TransmitterCodeViewModel>(app, "do PrimaryCommand");
             await app.Do("set TransmitterCode " + Typed(second));

@@ -72,7 +72,7 @@ namespace Lucy.Core.CI.Models.History
                     { "type", JToken.FromObject(value.Type) },
                     { "createdDateTime", JToken.FromObject(value.CreatedDateTime) },
                     { "lastReceivedDateTime", JToken.FromObject(value.LastReceivedDateTime) },
-                    { "objectItem", JToken.FromObject(value.Payload) }
+                    { "objectItem", value.Payload == null ? JValue.CreateNull() : JToken.FromObject(value.Payload) }
                 };
                 jsonObject.WriteTo(writer);
             }

@@ -246,11 +246,12 @@ namespace Lucy.Core.CI.ViewModels.Insights
             }
 
             DateTime timestamp = DateTime.UtcNow;
+            DiagramPage page = _currentPage.Value;
 
             ResponseData<IList<DiaperChange>> diaperChangeResult =
                 await Task.Run(() => _diaperChangeService.GetDiaperChangesAsync(_initialStartDate));
 
-            UpdateCurrentPageData(diaperChangeResult.Value);
+            UpdateCurrentPageData(page, diaperChangeResult.Value);
             UpdateDiagram();
 
             ResponseData<bool> hasDiaperChangeBeenRegisteredResult =
@@ -406,14 +407,15 @@ namespace Lucy.Core.CI.ViewModels.Insights
                 return;
             }
 
-            _currentPage.Value.IsLoading = true;
+            DiagramPage page = _currentPage.Value;
+            page.IsLoading = true;
 
             // Reset values
             UpdateSummary();
             ResponseData<IList<DiaperChange>> diaperChangeResult =
-                await Task.Run(() => _diaperChangeService.GetDiaperChangesAsync(_currentPage.Value.StartDate));
+                await Task.Run(() => _diaperChangeService.GetDiaperChangesAsync(page.StartDate));
 
-            UpdateCurrentPageData(diaperChangeResult.Value);
+            UpdateCurrentPageData(page, diaperChangeResult.Value);
 
             await HandleRequestError(diaperChangeResult.Error);
         }
@@ -574,15 +576,16 @@ namespace Lucy.Core.CI.ViewModels.Insights
             }
         }
 
-        private void UpdateCurrentPageData(IList<DiaperChange> models)
+        private void UpdateCurrentPageData(DiagramPage page, IList<DiaperChange> models)
         {
-            _currentPage.Value.DiaperChanges = models ?? new List<DiaperChange>();
-            _currentPage.Value.SetInitialized();
+            page.DiaperChanges = models ?? new List<DiaperChange>();
+            page.SetInitialized();
         }
 
         private void UpdateDiagram()
         {
             IOrderedEnumerable<DiaperChange> diagramValues = _currentPage?.Value?.UpdateDiagramValues(CurrentFilter)
+                .Where(change => _selectedItemDate == null || change.Timestamp.ToLocalTime().Date == _selectedItemDate)
                 .OrderByDescending(change => change.Timestamp)
                 .ThenByDescending(change => change.DiaperChangeId);
 

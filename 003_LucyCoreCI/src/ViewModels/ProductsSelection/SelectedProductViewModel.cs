@@ -83,7 +83,8 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
 		{
 			IncontinenceProduct = parameter.incontinenceProduct;
 			_productFlowMode = parameter.productFlowMode;
-			ButtonText = _productFlowMode == ProductFlowMode.ReplaceProduct ? Localization.Replace : Localization.AddProduct;
+			ButtonText = _productFlowMode == ProductFlowMode.ReplaceProduct || _productFlowMode == ProductFlowMode.ReplaceProductType
+				? Localization.Replace : Localization.AddProduct;
 		}
 	}
 }
