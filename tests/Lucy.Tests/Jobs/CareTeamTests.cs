@@ -103,6 +103,22 @@ namespace Lucy.Tests.Jobs
             Assert.Same(Store.FamilyOf(Store.FindUser(anna.Email)), Store.FamilyOf(Store.FindUser(bob.Email)));
         }
 
+        [Fact]
+        public async Task DoneWithOnlyTheDiallingPrefixClosesWithoutSending()
+        {
+            var app = await AppDriver.SignedInAsync(AppDriver.NewAccount());
+            await CareTeam(app);
+            app.Answer("1");
+            await app.Do("do PrimaryCommand");
+            var invite = await app.Screen<SetupNewMembersViewModel>();
+            Assert.Equal(Texts(app).InviteNewMembers.Done, invite.PrimaryButtonText);
+
+            await app.Do("do PrimaryCommand");
+
+            await app.Screen<FamilyMembersViewModel>();
+            Assert.Null(Store.LastMessageTo(invite.InputData));
+        }
+
         [Theory]
         [InlineData("NL", false, "+12125551234", "ForbiddenOperationDialogDescription")]
         [InlineData("NL", false, "+3161", "IncorrectPhoneNumberFormat")]

@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Braritra.Shared.Logging;
+using Braritra.Shared.Rest.Exceptions;
+using Braritra.Shared.Rest.Models;
 using Lucy.Core.Common.Models;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services.Localization;
+using Lucy.Core.Services.LucyApi;
 using Lucy.Core.Services.Notes;
+using Lucy.Core.Services.Sync;
 using Lucy.Core.ViewModels.Add;
 using Lucy.Core.ViewModels.Menu.MyAccount;
 using Lucy.Core.ViewModels.Notebook;
@@ -135,6 +141,57 @@ namespace Lucy.Tests.Jobs
             await AppDriver.Until(() => family.Notes.Count(n => n.Text == "Written offline") == 1 && offlineNotes.OfflineNotes.Count == 0);
         }
 
+        [Fact]
+        public async Task NoteWrittenOfflineWhileTheOthersAreSentIsKeptForTheNextSend()
+        {
+            // A fresh data folder: the notes waiting to be sent are kept in the preferences.
+            await AppDriver.StartAsync();
+            var sending = new TaskCompletionSource<ResponseData>();
+            var storage = new OfflineNotesStorageService(new NotebookSending(sending.Task), new LogService());
+            var first = storage.AddOfflineNoteAndSync(new Note("Sent"), CancellationToken.None);
+            await storage.AddOfflineNoteAndSync(new Note("Written meanwhile"), CancellationToken.None);
+
+            sending.SetResult(new ResponseData());
+            await first;
+
+            Assert.Equal("Written meanwhile", Assert.Single(storage.OfflineNotes).Text);
+            Assert.Equal("Written meanwhile", Assert.Single(new OfflineNotesStorageService(null, new LogService()).OfflineNotes).Text);
+        }
+
+        [Fact]
+        public async Task OfflineNotesThatTheServiceRefusedAreSentAgainAMinuteLater()
+        {
+            var storage = new OfflineNotesRefusedOnce();
+            new SyncNotesService(storage, null, null, new LogService()).RestartSyncNotes();
+
+            var sentAgain = await Task.WhenAny(storage.SentAgain.Task, Task.Delay(TimeSpan.FromSeconds(75)));
+
+            Assert.Same(storage.SentAgain.Task, sentAgain);
+        }
+
+        [Fact]
+        public async Task TodayIsTheLocalDayWhereItIsNotTheUtcDay()
+        {
+            // After 10:00 UTC it is already tomorrow 14 hours ahead; before, it is still yesterday 12 hours behind.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 10 ? "Etc/GMT-14" : "Etc/GMT+12");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var app = await AppDriver.SignedInAsync(AppDriver.NewAccount());
+                var notebook = await OpenNotebook(app);
+                await AppDriver.Until(() => notebook.CurrentDate != default && !notebook.IsLoading, app.Output);
+
+                Assert.NotEqual(DateTime.UtcNow.Date, DateTime.Today);
+                Assert.Equal($"{notebook.Localization.Today}, {DateTime.Today:MMM d}", notebook.CurrentDateText);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Theory]
         [InlineData(6)]
         [InlineData(2)]
@@ -196,6 +253,68 @@ namespace Lucy.Tests.Jobs
         private static string Layout(IEnumerable<INotebookItem> items)
         {
             return string.Join(" ", items.Select(i => i is NoteItem note ? note.Text : $"[{(DateTime.Today - i.Date).Days}]"));
+        }
+
+        /// <summary>
+        /// A service whose first send of the offline notes answers when the test says so; later sends fail, as offline.
+        /// </summary>
+        private class NotebookSending : INotebookService
+        {
+            private Task<ResponseData> _firstSend;
+
+            public NotebookSending(Task<ResponseData> firstSend) => _firstSend = firstSend;
+
+            public Task<ResponseData> SendNotesListAsync(IEnumerable<Note> notes)
+            {
+                var send = _firstSend ?? Task.FromResult(new ResponseData { Error = new ServiceUnreachableException("offline") });
+                _firstSend = null;
+                return send;
+            }
+
+            public Task<ResponseData<IList<NoteModel>>> GetNotebookItemsAsync(int count, NoteModel item) => throw new NotSupportedException();
+
+            public Task<ResponseData<CrudResult>> SendNoteAsync(Note note) => throw new NotSupportedException();
+
+            public Task<ResponseData<CrudResult>> UpdateNoteAsync(Note note) => throw new NotSupportedException();
+
+            public Task<ResponseData> DeleteNoteAsync(Note note) => throw new NotSupportedException();
+
+            public Task<ResponseData> RestoreNoteAsync(Note note) => throw new NotSupportedException();
+
+            public Task<ResponseData> UpvoteNoteAsync(Note note) => throw new NotSupportedException();
+
+            public Task<ResponseData> DownvoteNoteAsync(Note note) => throw new NotSupportedException();
+
+            public void Dispose()
+            {
+            }
+        }
+
+        /// <summary>
+        /// One note waiting; the service refuses the first send (the notes stay) and takes the next.
+        /// </summary>
+        private class OfflineNotesRefusedOnce : IOfflineNotesStorageService
+        {
+            private int _sends;
+
+            public TaskCompletionSource SentAgain { get; } = new TaskCompletionSource();
+
+            public IList<Note> OfflineNotes { get; set; } = new List<Note> { new Note("Written offline") };
+
+            public Task SyncOfflineNotes(CancellationToken cancellationToken)
+            {
+                if (++_sends == 2)
+                {
+                    OfflineNotes.Clear();
+                    SentAgain.SetResult();
+                }
+
+                return Task.CompletedTask;
+            }
+
+            public Task AddOfflineNoteAndSync(Note note, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+            public void ClearAllNotes() => throw new NotSupportedException();
         }
     }
 }

@@ -122,6 +122,32 @@ namespace Lucy.Tests.Jobs
         }
 
         [Fact]
+        public async Task ReopenedEditorStillUndoesToTheSavedToDoAndTheSavedOneMovesSection()
+        {
+            var app = await AppDriver.SignedInAsync(AppDriver.NewAccount());
+            var list = await OpenToDosAsync(app);
+            await AddAsync(app, "Buy diapers", Day(0));
+            _ = app.Do("do ItemSelectedCommand ToDos 1");
+            await app.Screen<TodoInfoModalViewModel>();
+            await app.Do("do SecondaryCommand");
+            await app.Screen<AddToDoViewModel>();
+            await app.Do($"do SetDate {Day(1)}");
+            await app.Do("do CloseCommand");
+            await app.Do("undo");
+            Assert.Equal(DateTime.Today.AddDays(1), (await app.Screen<AddToDoViewModel>()).ToDoDateLocal?.Date);
+
+            // Closed again, the editor still differs from the saved to-do, so the discard can be undone once more.
+            await app.Do("do CloseCommand");
+            Assert.Equal(2, app.Output.Split("[snackbar] To-do discarded").Length - 1);
+            await app.Do("undo");
+            await app.Screen<AddToDoViewModel>();
+            await app.Do("do PrimaryCommand");
+
+            // The only to-do of today is now the only upcoming one, in the same place of the list.
+            await AppDriver.Until(() => Rows(list.ToDos).SequenceEqual(new[] { "[Upcoming]", "Buy diapers" }), app.Output);
+        }
+
+        [Fact]
         public async Task ReminderSwitchesRegisterPushTypesOrChangeTheHomeCards()
         {
             var account = AppDriver.NewAccount();
@@ -134,8 +160,10 @@ namespace Lucy.Tests.Jobs
             await app.Screen<RemindersViewModel>();
             await AppDriver.Until(() => RegisteredTypes(account.Email, "app").Contains(NotificationType.AlertNewToDo), app.Output);
 
+            // The switch has done its work, the push types registered, when its tap ends.
             await app.Do("do ItemSelectedCommand RemindersSections 0.0");
-            await AppDriver.Until(() => !settings.AlertNewToDo && !RegisteredTypes(account.Email, "app").Contains(NotificationType.AlertNewToDo), app.Output);
+            Assert.False(settings.AlertNewToDo);
+            Assert.DoesNotContain(NotificationType.AlertNewToDo, RegisteredTypes(account.Email, "app"));
             Assert.Contains(NotificationType.AlertNewNote, RegisteredTypes(account.Email, "app"));
 
             await app.Do("do ItemSelectedCommand RemindersSections 1.3");

@@ -37,7 +37,7 @@ namespace Lucy.Core.Services.Notes
         /// <inheritdoc cref="IOfflineNotesStorageService.SyncOfflineNotes"/>
         public async Task SyncOfflineNotes(CancellationToken cancellationToken)
         {
-            var offlineNotes = OfflineNotes;
+            var offlineNotes = OfflineNotes.ToList();
             if (offlineNotes.Any() == true)
             {
                 var result = await _notebookService.SendNotesListAsync(offlineNotes);
@@ -46,7 +46,12 @@ namespace Lucy.Core.Services.Notes
                     return;
                 }
 
+                var notesAddedMeanwhile = OfflineNotes.Except(offlineNotes).ToList();
                 ClearAllNotes();
+                foreach (var note in notesAddedMeanwhile)
+                {
+                    AddOfflineNote(note);
+                }
             }
         }
 

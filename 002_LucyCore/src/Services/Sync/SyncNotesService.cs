@@ -101,7 +101,10 @@ namespace Lucy.Core.Services.Sync
             try
             {
                 await _offlineNotesStorageService.SyncOfflineNotes(cancellationToke);
-                StopSyncNotes();
+                if (!_offlineNotesStorageService.OfflineNotes.Any())
+                {
+                    StopSyncNotes();
+                }
             }
             catch (Exception e)
             {

@@ -76,7 +76,7 @@ namespace Lucy.Core.ViewModels.FamilySetup
 
             _inputData = PhoneNumberInitValue;
 
-            PrimaryCommand = new MvxAsyncCommand(OnPrimaryExecutedAsync, () => !IsInputJustPlaceholder);
+            PrimaryCommand = new MvxAsyncCommand(OnPrimaryExecutedAsync);
             ChooseFromContacts = new MvxAsyncCommand(OnChooseFromContactsAsync);
             BackCommand = new MvxAsyncCommand(OnBack);
             PickInvitationTypeCommand = new MvxAsyncCommand(OnPickInvitationTypeAsync);
@@ -262,6 +262,12 @@ namespace Lucy.Core.ViewModels.FamilySetup
 
         private async Task OnPrimaryExecutedAsync()
         {
+            if (IsInputJustPlaceholder)
+            {
+                await Close();
+                return;
+            }
+
             if (SelectedInvitationType.InvitationType == InvitationType.Sms && !_legalService.IsCountryCodeNumberAllowed(InputData))
             {
                 await DialogService.ShowAlert(Localization.ForbiddenOperationDialogTitle, Localization.ForbiddenOperationDialogDescription);
@@ -271,12 +277,6 @@ namespace Lucy.Core.ViewModels.FamilySetup
             ActivateValidation();
             if (!Validate())
             {
-                return;
-            }
-
-            if (IsInputJustPlaceholder)
-            {
-                await Close();
                 return;
             }
 

@@ -171,6 +171,7 @@ namespace Lucy.Core.ViewModels.LovedOne
             {
                 model.Photo = _originalModel?.Photo;
                 _originalModel = model;
+                _lucyContext.LovedOne = _originalModel;
                 return true;
             }
 

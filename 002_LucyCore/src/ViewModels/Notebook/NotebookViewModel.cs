@@ -163,7 +163,7 @@ namespace Lucy.Core.ViewModels.Notebook
 
             await HandleRequestError(result?.Error);
 
-            CurrentDate = DateTime.UtcNow;
+            CurrentDate = DateTime.Now;
             return (result.Value ?? Enumerable.Empty<NoteModel>(), result.IsSuccessful);
         }
         

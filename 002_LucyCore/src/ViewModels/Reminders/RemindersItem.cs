@@ -52,8 +52,7 @@ namespace Lucy.Core.ViewModels.Reminders
         internal Task OnUpdateState()
         {
             IsOn = IsOn ? false : _canChangeState?.Invoke() ?? true;
-            _updateState();
-            return Task.CompletedTask;
+            return _updateState();
         }
 
         #endregion

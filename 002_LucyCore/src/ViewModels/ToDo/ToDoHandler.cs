@@ -144,9 +144,10 @@ namespace Lucy.Core.ViewModels.ToDo
 				newIndex--;
 			}
 
-			// Index wasn't changed meaning that the item doesn't have to be moved.
+			// Index wasn't changed meaning that the item doesn't have to be moved, but its section may have changed.
 			if (newIndex == currentIndex)
 			{
+				UpdateHeaders(collection);
 				return;
 			}
 

@@ -211,7 +211,7 @@ namespace Lucy.Core.ViewModels.ToDo
                                         }
                                         else
                                         {
-                                            DialogService.ShowUndoSnackbar(addResult.Message, async () => { await OpenAddToDoAsync(addResult.Payload as ToDoModel, addResult.Payload as ToDoModel); });
+                                            DialogService.ShowUndoSnackbar(addResult.Message, async () => { await OpenAddToDoAsync(addResult.Payload as ToDoModel, addResult.OriginalPayload as ToDoModel); });
                                         }
 
                                         break;

@@ -51,10 +51,11 @@ namespace Lucy.Core.ViewModels.Help.PharmacyLocator
         private void SetDefaultCountry()
         {
             var deviceCountry = LocalizationService.DeviceCountryName;
-            if (_pharmaciesData.Any(p => p.Address.Country.Equals(deviceCountry, StringComparison.CurrentCultureIgnoreCase)))
+            var country = _pharmaciesData.FirstOrDefault(p => p.Address.Country.Equals(deviceCountry, StringComparison.CurrentCultureIgnoreCase))?.Address.Country;
+            if (country != null)
             {
-                //Default country filter
-                Country = new PharmacySelectionItem(deviceCountry, true);
+                //Default country filter, spelled as in the pharmacies' data
+                Country = new PharmacySelectionItem(country, true);
             }
 
             Filter();

@@ -102,6 +102,7 @@ namespace Lucy.Core.ViewModels.Help.PharmacyLocator
             }
 
             ResultsText = stringBuilder.ToString();
+            RaisePropertyChanged(nameof(HasItems));
         }
 
         private string _resultsText;
