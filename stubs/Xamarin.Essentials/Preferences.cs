@@ -57,7 +57,7 @@ namespace Xamarin.Essentials
         {
             lock (_lock)
             {
-                var path = FilePath();
+                var path = FilePath(FileName);
                 if (File.Exists(path))
                 {
                     File.Delete(path);
@@ -65,7 +65,7 @@ namespace Xamarin.Essentials
             }
         }
 
-        private static void CheckKey(string key)
+        internal static void CheckKey(string key)
         {
             if (key == null)
             {
@@ -73,7 +73,7 @@ namespace Xamarin.Essentials
             }
         }
 
-        internal static string FilePath(string fileName = FileName)
+        private static string FilePath(string fileName)
         {
             var folder = Environment.GetEnvironmentVariable("LUCY_DATA");
             if (string.IsNullOrEmpty(folder))
@@ -112,12 +112,7 @@ namespace Xamarin.Essentials
 
             // Written beside and moved over, so a crash mid-write leaves the old file.
             var temporaryPath = path + ".tmp";
-            var options = new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write };
-            if (mode != null)
-            {
-                options.UnixCreateMode = mode;
-            }
-
+            var options = new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write, UnixCreateMode = mode };
             using (var writer = new StreamWriter(temporaryPath, options))
             {
                 writer.Write(JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));

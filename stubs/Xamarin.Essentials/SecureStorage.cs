@@ -11,11 +11,13 @@ namespace Xamarin.Essentials
     {
         private const string FileName = "secure_storage.json";
 
+        private const UnixFileMode OwnerOnly = UnixFileMode.UserRead | UnixFileMode.UserWrite;
+
         private static readonly object _lock = new object();
 
         public static Task<string> GetAsync(string key)
         {
-            CheckKey(key);
+            Preferences.CheckKey(key);
             lock (_lock)
             {
                 return Task.FromResult(Preferences.Load(FileName).TryGetValue(key, out var value) ? value : null);
@@ -24,7 +26,7 @@ namespace Xamarin.Essentials
 
         public static Task SetAsync(string key, string value)
         {
-            CheckKey(key);
+            Preferences.CheckKey(key);
             if (value == null)
             {
                 throw new ArgumentNullException(nameof(value));
@@ -34,7 +36,7 @@ namespace Xamarin.Essentials
             {
                 var values = Preferences.Load(FileName);
                 values[key] = value;
-                Preferences.Save(values, FileName, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+                Preferences.Save(values, FileName, OwnerOnly);
             }
 
             return Task.CompletedTask;
@@ -42,7 +44,7 @@ namespace Xamarin.Essentials
 
         public static bool Remove(string key)
         {
-            CheckKey(key);
+            Preferences.CheckKey(key);
             lock (_lock)
             {
                 var values = Preferences.Load(FileName);
@@ -51,16 +53,8 @@ namespace Xamarin.Essentials
                     return false;
                 }
 
-                Preferences.Save(values, FileName, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+                Preferences.Save(values, FileName, OwnerOnly);
                 return true;
-            }
-        }
-
-        private static void CheckKey(string key)
-        {
-            if (key == null)
-            {
-                throw new ArgumentNullException(nameof(key));
             }
         }
     }

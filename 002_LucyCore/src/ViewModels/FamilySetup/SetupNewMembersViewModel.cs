@@ -149,7 +149,6 @@ namespace Lucy.Core.ViewModels.FamilySetup
                 if (SetProperty(ref _inputData, value))
                 {
                     UpdateSendInviteButton();
-                    PrimaryCommand.RaiseCanExecuteChanged();
                     Validate();
                 }
             }
@@ -235,7 +234,6 @@ namespace Lucy.Core.ViewModels.FamilySetup
         private void UpdateSendInviteButton()
         {
             PrimaryButtonText = !IsInputJustPlaceholder ? Localization.SendInvite : Localization.Done;
-            PrimaryCommand.RaiseCanExecuteChanged();
         }
 
         private async Task OnChooseFromContactsAsync()

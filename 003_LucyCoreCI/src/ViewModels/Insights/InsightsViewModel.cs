@@ -615,15 +615,6 @@ namespace Lucy.Core.CI.ViewModels.Insights
                     filteredValues.Add(new DiaperChangeItem(diaperChange, Localization, itemPlacement));
                 }
 
-                if (_selectedItemDate != null)
-                {
-                    filteredValues = filteredValues
-                        .Where(item => item.Item.Timestamp.ToLocalTime()
-                                           .Date
-                                       == _selectedItemDate)
-                        .ToList();
-                }
-
                 FilteredDiaperChangeItems.ReplaceWith(filteredValues);
             }
             else
