@@ -17,8 +17,7 @@ namespace Braritra.Shared.Localization
 
         protected override string GetCurrentLocale()
         {
-            var localeBased = Application.Context.Resources?.Configuration?.Locales.Get(0)?.ToString()?.Replace("_", "-");
-            return localeBased;
+            return Application.Context.Resources?.Configuration?.Locales.Get(0)?.ToString()?.Replace("_", "-");
         }
     }
 }

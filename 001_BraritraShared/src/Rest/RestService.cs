@@ -16,7 +16,6 @@ using Braritra.Shared.Rest.Handlers;
 using Braritra.Shared.Rest.Models;
 using Braritra.Shared.Rest.Services;
 using Newtonsoft.Json;
-using ForbiddenException = Braritra.Shared.Rest.Exceptions.ForbiddenException;
 
 namespace Braritra.Shared.Rest
 {
@@ -133,7 +132,7 @@ namespace Braritra.Shared.Rest
 
                     throw response.StatusCode switch
                     {
-                        HttpStatusCode.Forbidden => new Exceptions.ForbiddenException("403 (Forbidden)", httpEx),
+                        HttpStatusCode.Forbidden => new ForbiddenException("403 (Forbidden)", httpEx),
                         HttpStatusCode.Conflict => new ConflictException("409 (Conflict)", httpEx),
                         HttpStatusCode.PreconditionFailed => new PreconditionFailedException("412 (Precondition failed), app update required"),
                         _ => new ServiceException("Unknown server error", httpEx)

@@ -34,9 +34,9 @@ namespace Braritra.Shared.Rest.Handlers
 
             HttpResponseMessage response = await base.SendAsync(request, cancellationToken);
 
-            string requestContentReponse = await response.Content.ReadAsStringAsync();
-            requestContentReponse = Indent(Truncate(requestContentReponse));
-            _logService.Debug($"HTTP {request.Method} {endpoint} response content: {requestContentReponse}");
+            string responseContent = await response.Content.ReadAsStringAsync();
+            responseContent = Indent(Truncate(responseContent));
+            _logService.Debug($"HTTP {request.Method} {endpoint} response content: {responseContent}");
 
             return response;
         }
