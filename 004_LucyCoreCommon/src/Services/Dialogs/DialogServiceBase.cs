@@ -162,8 +162,7 @@ namespace Lucy.Core.Common.Services.Dialogs
 
         public async Task<DialogResult> ShowTransmitterConnectionFailedDialog(string title, string description, string primaryButton, string secondaryButton)
         {
-            var primaryResult = await ShowGenericAlert(title, description, primaryButton, null, secondaryButton, null, true);
-            return primaryResult;
+            return await ShowGenericAlert(title, description, primaryButton, null, secondaryButton, null, true);
         }
     }
 }

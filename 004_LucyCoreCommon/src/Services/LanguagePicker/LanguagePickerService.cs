@@ -50,11 +50,11 @@ namespace Lucy.Core.Common.Services.LanguagePicker
 
             var localization = _localizationService.Localized.LanguagePicker;
 
-            var gg = localization.GetType().GetProperties();
+            var properties = localization.GetType().GetProperties();
 
             var code = propertyInfo.Name.Substring(propertyInfo.Name.Length - 4);
 
-            return gg.FirstOrDefault(p => p.Name == code)?.GetValue(localization) as string;
+            return properties.FirstOrDefault(p => p.Name == code)?.GetValue(localization) as string;
         }
 
         public async Task<string> GetValueForKey(string key, bool fallbackToDefault, object localization)

@@ -20,9 +20,9 @@ namespace Lucy.Core.Common.Services.Notifications
         public async Task<ResponseData> RegisterForNotificationsAsync(string pushChannel, NotificationPlatform platform,
             NotificationTemplate<NotificationType>[] templates, CancellationToken cancellationToken)
         {
-            var UnregisterResult = await _userService.UnregisterFromAllNotificationsAsync(pushChannel);
-            if (!UnregisterResult.IsSuccessful)
-                return UnregisterResult;
+            var unregisterResult = await _userService.UnregisterFromAllNotificationsAsync(pushChannel);
+            if (!unregisterResult.IsSuccessful)
+                return unregisterResult;
 
             var liveEnvironmentTemplates = templates.Where(t => !IsCINotificationType(t.Type)).ToArray();
             var liveEnvironmentResult = await _userService.RegisterForNotificationsAsync(pushChannel, platform, liveEnvironmentTemplates);

@@ -14,7 +14,7 @@ namespace Lucy.Core.Common.ViewModels.Base
         where T : BaseListItem<TModel>
         where TModel : BaseItemModel
     {
-        private T _notebookItem;
+        private T _item;
         protected abstract string SnackbarMessage { get; }
 
         protected BaseDeleteDialogViewModel()
@@ -30,9 +30,9 @@ namespace Lucy.Core.Common.ViewModels.Base
 
         private async Task OnDeleteAsync()
         {
-            if (await HandleRequestAsync(DeleteItem(_notebookItem)))
+            if (await HandleRequestAsync(DeleteItem(_item)))
             {
-                TrackDeleteEvent(_notebookItem);
+                TrackDeleteEvent(_item);
                 await ReturnResult(ModalCloseType.Delete, SnackbarMessage);
             }
         }
@@ -54,10 +54,10 @@ namespace Lucy.Core.Common.ViewModels.Base
 
         public virtual void Prepare(T parameter)
         {
-            _notebookItem = parameter;
-            Text = _notebookItem.Text;
-            Name = _notebookItem.Name;
-            Date = _notebookItem.DateText;
+            _item = parameter;
+            Text = _item.Text;
+            Name = _item.Name;
+            Date = _item.DateText;
         }
 
         private Task OnCloseAsync() => ReturnResult(ModalCloseType.Cancel);
@@ -82,7 +82,7 @@ namespace Lucy.Core.Common.ViewModels.Base
 
         private Task ReturnResult(ModalCloseType type, string message = null)
         {
-            return NavigationService.Close(this, new ModalResult(type, message, _notebookItem));
+            return NavigationService.Close(this, new ModalResult(type, message, _item));
         }
     }
 }

@@ -8,6 +8,7 @@ using Lucy.Core.Common.Services;
 using Lucy.Core.Common.Services.Network;
 using Lucy.Core.Common.Services.Dialogs;
 using Lucy.Core.Common.Services.Localization;
+using Lucy.Core.Common.Services.LucyApi.Rest;
 using static Lucy.Core.Common.Services.Localization.Localization;
 using MvvmCross;
 using MvvmCross.Navigation;
@@ -59,11 +60,11 @@ namespace Lucy.Core.Common.ViewModels.Base
             MessengerTokens.Clear();
         }
 
-        protected async Task<bool> HandleRequestAsync<TParameter>(
-            Task<TParameter> requestTask,
+        protected async Task<bool> HandleRequestAsync<TResponse>(
+            Task<TResponse> requestTask,
             ErrorAction generalErrorAction = ErrorAction.Toast,
             Action<Exception> customErrorHandler = null)
-            where TParameter : IResponseData
+            where TResponse : IResponseData
         {
             IsLoading = true;
 
@@ -119,7 +120,7 @@ namespace Lucy.Core.Common.ViewModels.Base
                     await Gatekeeper.ExitAsync();
                     break;
                 case Braritra.Shared.Rest.Exceptions.PreconditionFailedException _:
-                    AnalyticsHelper.TrackEvent("App update required", ("AppApiVersion", "1.1"));
+                    AnalyticsHelper.TrackEvent("App update required", ("AppApiVersion", RestLucyService.ApiVersion));
                     DialogService.ShowUpdateRequiredAlert();
                     break;
                 default:

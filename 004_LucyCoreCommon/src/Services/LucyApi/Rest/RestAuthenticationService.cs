@@ -24,7 +24,7 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
 
         public RestAuthenticationService(IHttpMessageHandlerFactory httpMessageHandlerFactory, ILogService logService) : base(httpMessageHandlerFactory, logService)
         {
-            Client.DefaultRequestHeaders.Add("X-API-VERSION", "1.1");
+            Client.DefaultRequestHeaders.Add("X-API-VERSION", RestLucyService.ApiVersion);
             Client.DefaultRequestHeaders.CacheControl = new System.Net.Http.Headers.CacheControlHeaderValue {NoCache = true};
         }
 
@@ -58,7 +58,6 @@ namespace Lucy.Core.Common.Services.LucyApi.Rest
 
             bool TryGetAuthenticationRequestResult(HttpResponseMessage response, JsonTextReader json, out AuthenticationResult authenticationResult)
             {
-                authenticationResult = null;
                 authenticationResult = Serializer.Deserialize<AuthenticationResult>(json);
 
                 if (response.IsSuccessStatusCode)
