@@ -7,6 +7,7 @@ using Braritra.Shared.Logging;
 using Lucy.Core.Common.Services;
 using Lucy.Core.Common.Services.Localization;
 using Lucy.Core.Common.Services.LucyApi;
+using Lucy.Core.Common.Services.LucyApi.Rest;
 using Lucy.Core.Common.Security;
 using Lucy.Core.Common.Services.Storage;
 using Lucy.Core.Common.Services.Notifications;
@@ -202,7 +203,7 @@ namespace Lucy.Core.ViewModels
                     case PreconditionFailedException e:
                         IsLoading = false;
                         DialogService.ShowUpdateRequiredAlert();
-                        Braritra.Shared.Logging.AnalyticsHelper.TrackEvent("App update required", ("AppApiVersion", "1.1"));
+                        Braritra.Shared.Logging.AnalyticsHelper.TrackEvent("App update required", ("AppApiVersion", RestLucyService.ApiVersion));
                         return;
                 }
             }

@@ -95,12 +95,12 @@ namespace Lucy.Core.Services.Sync
         /// <summary>
         /// Tries to send notes to backend.
         /// </summary>
-        private async Task TrySendNotesAsync(CancellationToken cancellationToke)
+        private async Task TrySendNotesAsync(CancellationToken cancellationToken)
         {
-            await SyncNotesSemaphore.WaitAsync(cancellationToke);
+            await SyncNotesSemaphore.WaitAsync(cancellationToken);
             try
             {
-                await _offlineNotesStorageService.SyncOfflineNotes(cancellationToke);
+                await _offlineNotesStorageService.SyncOfflineNotes(cancellationToken);
                 if (!_offlineNotesStorageService.OfflineNotes.Any())
                 {
                     StopSyncNotes();

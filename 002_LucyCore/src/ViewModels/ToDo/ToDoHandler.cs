@@ -187,16 +187,16 @@ namespace Lucy.Core.ViewModels.ToDo
 			}
 			if (_doneItemsCount > 0 && !_doneHeaderAdded)
 			{
-				var todayOffset = 0;
+				var doneHeaderIndex = 0;
 				if (_todayHeaderAdded)
 				{
-					todayOffset += _todayItemsCount + 1;
+					doneHeaderIndex += _todayItemsCount + 1;
 				}
 				if (_upcomingHeaderAdded)
 				{
-					todayOffset += _upcomingItemsCount + 1;
+					doneHeaderIndex += _upcomingItemsCount + 1;
 				}
-				collection.Insert(todayOffset, new ToDoListHeader(ToDoHeaderType.Done, _localization.Done));
+				collection.Insert(doneHeaderIndex, new ToDoListHeader(ToDoHeaderType.Done, _localization.Done));
 				_doneHeaderAdded = true;
 			}
 			if (_todayItemsCount == 0 && _todayHeaderAdded)

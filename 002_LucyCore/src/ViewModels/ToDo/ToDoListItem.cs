@@ -72,8 +72,8 @@ namespace Lucy.Core.ViewModels.ToDo
 
 			if (IsOverdue && !IsDoneSection)
 			{
-				var dateFormat = HasTime ? LucyFormat.Compose(LucyFormat.DateTime, Date) : LucyFormat.Compose(LucyFormat.Date, Date);
-				DateText = DateText = $"{_localization.Overdue} {dateFormat}";
+				var formattedDate = HasTime ? LucyFormat.Compose(LucyFormat.DateTime, Date) : LucyFormat.Compose(LucyFormat.Date, Date);
+				DateText = $"{_localization.Overdue} {formattedDate}";
 			}
 			else if (IsTodaySection)
 			{

@@ -152,9 +152,9 @@ namespace Lucy.Core.ViewModels.ToDo
                 return;
             }
 
-            async void OnRemoveAsync() => await RemoveAsync();
+            async void OnRestoreAsync() => await RestoreAsync();
 
-            async Task RemoveAsync()
+            async Task RestoreAsync()
             {
                 var toDoModel = toDo.GetDto();
                 var payload = new LucyModels.ToDo(toDoModel);
@@ -181,7 +181,7 @@ namespace Lucy.Core.ViewModels.ToDo
                 case ModalCloseType.Edit:
                     if (toDo.Done)
                     {
-                        DialogService.ShowUndoSnackbar(result?.Message, OnRemoveAsync);
+                        DialogService.ShowUndoSnackbar(result?.Message, OnRestoreAsync);
 
                         _toDoHandler.RemoveToDo(toDo.GetDto(), ToDos);
                     }
@@ -207,7 +207,7 @@ namespace Lucy.Core.ViewModels.ToDo
                                         if (addResult?.OriginalPayload == null)
                                         {
                                             _toDoHandler.RemoveToDo(toDo.GetDto(), ToDos);
-                                            DialogService.ShowUndoSnackbar(addResult?.Message, async () => { await RemoveAsync(); });
+                                            DialogService.ShowUndoSnackbar(addResult?.Message, async () => { await RestoreAsync(); });
                                         }
                                         else
                                         {

@@ -71,9 +71,7 @@ namespace Lucy.Core.Services.LucyApi.Rest
                 request.Content = multipartFormDataContent;
 
                 using HttpResponseMessage response = await SendRequestAsync(request, cancellationToken);
-                object responseData = await GetResult(response, EmptyResultParser()).ConfigureAwait(false);
-
-                return responseData;
+                return await GetResult(response, EmptyResultParser()).ConfigureAwait(false);
             });
         }
 

@@ -89,8 +89,7 @@ namespace Lucy.Core.Services.LucyApi.Rest
 
                 using (response)
                 {
-                    object responseData = await GetResult(response, EmptyResultParser()).ConfigureAwait(false);
-                    return responseData;
+                    return await GetResult(response, EmptyResultParser()).ConfigureAwait(false);
                 }
             });
         }
