@@ -26,7 +26,7 @@ namespace Lucy.Core.ViewModels.Add
 		public int MaxTextLength => 2000;
 
 		public AddNoteViewModel(INotebookService notebookService, IMvxMessenger messenger, IOfflineNotesStorageService offlineNotesStorageService) : base(messenger) =>
-			(_notebookService, _offlineNotesStorageService, Localization) = (notebookService, offlineNotesStorageService, ((ILocalizationService<LocalizationData>) LocalizationService).Localized.NewNote);
+			(_notebookService, _offlineNotesStorageService, Localization) = (notebookService, offlineNotesStorageService, LocalizationService.Localized.NewNote);
 
 		public Localization.NewNote Localization { get; }
 		public string Title { get; private set; }

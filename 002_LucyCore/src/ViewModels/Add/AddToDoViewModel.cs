@@ -233,7 +233,7 @@ namespace Lucy.Core.ViewModels.Add
 
         private ToDoModel PrepareToDo()
         {
-            var toDo = new ToDoModel
+            return new ToDoModel
             {
                 ToDoId = EditedItem?.ToDoId ?? 0,
                 Title = ToDoTitle,
@@ -246,8 +246,6 @@ namespace Lucy.Core.ViewModels.Add
                 CreatedDateTime = EditedItem?.CreatedDateTime ?? DateTime.UtcNow,
                 ModifiedDateTime = EditedItem?.ModifiedDateTime
             };
-
-            return toDo;
         }
 
         #region Overridden

@@ -67,7 +67,7 @@ namespace Lucy.Core.ViewModels.Base
 			{
 				var responseData = await _userService.SendVerificationCodeAsync(_username.Name, _username.Email);
 				IsLoading = false;
-				var resetPasswordCodeLocalization = ((ILocalizationService<LocalizationData>) LocalizationService).Localized.ResetPasswordCode;
+				var resetPasswordCodeLocalization = LocalizationService.Localized.ResetPasswordCode;
 				if (responseData.IsSuccessful)
 				{
 					await DialogService.ShowAlert(Localization.NewCodeSentDialogTitle, Localization.NewCodeSentDialogDescription, DialogsLocalization.OK);
@@ -94,26 +94,26 @@ namespace Lucy.Core.ViewModels.Base
 			Task<Braritra.Shared.Rest.Models.ResponseData<VerifyCodeResult>> verifyCodeTask = Task.Run(async delegate
 			{
 				var responseData = await _userService.VerifyCodeAsync(_username.Email, Code, NewAccount);
-				result = new VerifyCodeResult?(responseData.Value);
+				result = responseData.Value;
 				return responseData;
 			});
 			if (await HandleRequestAsync(verifyCodeTask, ErrorAction.Alert))
 			{
-				VerifyCodeResult valueOrDefault = result.GetValueOrDefault();
-				if (valueOrDefault == VerifyCodeResult.Success)
+				VerifyCodeResult verifyCodeResult = result.GetValueOrDefault();
+				if (verifyCodeResult == VerifyCodeResult.Success)
 				{
 					_username.VerificationCode = Code;
 					await NavigationService.Navigate(TargetViewModelType, _username);
 				}
-				else if (valueOrDefault == VerifyCodeResult.WrongCode)
+				else if (verifyCodeResult == VerifyCodeResult.WrongCode)
 				{
 					CodeErrorMessage = Localization.WrongCode;
 				}
-				else if (valueOrDefault == VerifyCodeResult.NewCodeRequired)
+				else if (verifyCodeResult == VerifyCodeResult.NewCodeRequired)
 				{
 					await HandleNewCodeRequiredAsync();
 				}
-				else if (valueOrDefault == VerifyCodeResult.WrongAccount)
+				else if (verifyCodeResult == VerifyCodeResult.WrongAccount)
 				{
 					await HandleWrongAccountAsync();
 				}

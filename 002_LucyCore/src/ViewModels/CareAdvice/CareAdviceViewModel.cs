@@ -30,7 +30,7 @@ namespace Lucy.Core.ViewModels.CareAdvice
 		{ 
 			_careAdviceService = careAdviceService;
 			_dialogService = dialogService;
-			Localization = ((ILocalizationService<LocalizationData>) localizationService).Localized.CareAdvice;
+			Localization = localizationService.Localized.CareAdvice;
 
             _languagePickerService = languagePickerService;
 

@@ -89,14 +89,14 @@ namespace Lucy.Core.ViewModels.Family
             PrimaryCommand = new MvxAsyncCommand(OnPrimary);
             SecondaryCommand = new MvxAsyncCommand(OnSecondary);
             MemberSelectedCommand = new MvxAsyncCommand<IFamilyListItem>(OnMemberSelected);
-            FirstParagraphSelectedCommand = new MvxAsyncCommand(() => ParagraphSelectedCommand());
-            SecondParagraphSelectedCommand = new MvxAsyncCommand(() => ParagraphSelectedCommand(false));
+            FirstParagraphSelectedCommand = new MvxAsyncCommand(() => OnParagraphSelected());
+            SecondParagraphSelectedCommand = new MvxAsyncCommand(() => OnParagraphSelected(false));
 
             MessengerTokens.Add(Messenger.Subscribe<NewFamilyAssociatedMessage>((_) => ForceRefresh()));
             MessengerTokens.Add(Messenger.Subscribe<NotificationReceivedMessage>(NotificationReceived));
         }
         
-        private Task ParagraphSelectedCommand(bool first = true)
+        private Task OnParagraphSelected(bool first = true)
         {
             var title = first ? Localization.CreateInfoDialogTitle : Localization.ConnectInfoDialogTitle;
             var description = first ? Localization.CreateInfoDialogDescription : Localization.ConnectInfoDialogDescription;
@@ -173,29 +173,29 @@ namespace Lucy.Core.ViewModels.Family
             await RaisePropertyChanged(nameof(PrimaryButtonText));
         }
 
-        private void PopulateMembersList(FamilyModel resultFamilyMembers)
+        private void PopulateMembersList(FamilyModel family)
         {
             Sections.Clear();
 
-            if (resultFamilyMembers is null) return;
+            if (family is null) return;
 
-            var hasActiveMembers = resultFamilyMembers.FamilyMembers is not null && resultFamilyMembers.FamilyMembers.Any();
-            var hasPendingInvitations = resultFamilyMembers.PendingInvitations is not null && resultFamilyMembers.PendingInvitations.Any();
+            var hasActiveMembers = family.FamilyMembers is not null && family.FamilyMembers.Any();
+            var hasPendingInvitations = family.PendingInvitations is not null && family.PendingInvitations.Any();
 
             if (hasActiveMembers)
             {
-                _lucyContext.FamilyMembers = resultFamilyMembers.FamilyMembers;
+                _lucyContext.FamilyMembers = family.FamilyMembers;
 
-                var activeUsers = resultFamilyMembers.FamilyMembers.Select(IFamilyListItem (m) => new FamilyMemberItem(m, Localization)).ToList();
+                var activeUsers = family.FamilyMembers.Select(IFamilyListItem (m) => new FamilyMemberItem(m, Localization)).ToList();
                 var activeUsersSection = new FamilyMembersSection(Localization.ActiveUsers, activeUsers);
                 Sections.Add(activeUsersSection);
 
-                _isCurrentUserTeamOwner = resultFamilyMembers.FamilyMembers.Any(m => m.IsOwner && m.IsCurrentUser);
+                _isCurrentUserTeamOwner = family.FamilyMembers.Any(m => m.IsOwner && m.IsCurrentUser);
             }
 
             if (hasPendingInvitations)
             {
-                var pendingInvitations = resultFamilyMembers.PendingInvitations.Select(IFamilyListItem (i) => new PendingInvitationItem(i)).ToList();
+                var pendingInvitations = family.PendingInvitations.Select(IFamilyListItem (i) => new PendingInvitationItem(i)).ToList();
                 var pendingInvitationsSection = new FamilyMembersSection(Localization.PendingInvitations, pendingInvitations);
                 Sections.Add(pendingInvitationsSection);
             }

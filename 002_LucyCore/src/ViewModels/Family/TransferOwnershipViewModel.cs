@@ -84,7 +84,7 @@ namespace Lucy.Core.ViewModels.Family
 
         private void PopulateMembers()
         {
-            Items.ReplaceWith(_lucyContext.FamilyMembers.Where(m => !m.IsCurrentUser).Select(TransferOwnershipItem (member) => new TransferOwnershipItem(member)));
+            Items.ReplaceWith(_lucyContext.FamilyMembers.Where(m => !m.IsCurrentUser).Select(member => new TransferOwnershipItem(member)));
         }
         
         private Task OnBackAsync()

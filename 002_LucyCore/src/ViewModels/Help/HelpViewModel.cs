@@ -89,13 +89,13 @@ namespace Lucy.Core.ViewModels.Help
             var hasValidNumber = _languagePickerService.KeyHasValueForUserCountry("PhoneNumber", Localization);
 
             var items = new List<HelpItem>();
-            var sendEmailPlacement = ItemPlacement.Last;
+            var callItemPlacement = ItemPlacement.Last;
             var emailItemPlacement = hasValidNumber ? ItemPlacement.First : ItemPlacement.FirstAndLast;
 
             items.Add(new HelpItem("email_item", Localization.EmailSupport, OnSendEmail, emailItemPlacement));
             if (hasValidNumber)
             {
-                items.Add(new HelpItem("call_item", Localization.CallSupport, OnCallNumber, sendEmailPlacement, ItemDetail.OpenDial));
+                items.Add(new HelpItem("call_item", Localization.CallSupport, OnCallNumber, callItemPlacement, ItemDetail.OpenDial));
             }
 
             return new HelpSection(Localization.Section3, items.ToArray());

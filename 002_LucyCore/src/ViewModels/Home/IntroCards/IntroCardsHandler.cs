@@ -158,9 +158,9 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
         {
             if ((await _userService.IsCommunicationTypeBlocked(CommunicationType.Email)).Value)
             {
-                var survey = LocalizationService.Localized?.Dialogs;
-                if (survey == null) return;
-                await _dialogService.ShowGenericAlert(survey.EmailLimitTitle, survey.EmailLimitDescription, survey.OK, null);
+                var dialogsLocalization = LocalizationService.Localized?.Dialogs;
+                if (dialogsLocalization == null) return;
+                await _dialogService.ShowGenericAlert(dialogsLocalization.EmailLimitTitle, dialogsLocalization.EmailLimitDescription, dialogsLocalization.OK, null);
                 return;
             }
 
@@ -186,10 +186,10 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
 
         private async Task HandleUntrackedChange()
         {
-            var changeDate = await _navigationService.Navigate<UntrackedChangesViewModel, DiaperChange>();
-            if (changeDate == null) return;
+            var untrackedChange = await _navigationService.Navigate<UntrackedChangesViewModel, DiaperChange>();
+            if (untrackedChange == null) return;
 
-            await TrackChange(changeDate, changeDate);
+            await TrackChange(untrackedChange, untrackedChange);
         }
 
         private async Task TrackChange(DiaperChange payload = null, DiaperChange originalPayload = null)
@@ -212,16 +212,16 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             }
         }
 
-        private Task<(IntroCard categoryItem, Exception)> RetrieveChangeIndicatorCard(bool transmitterConnected)
+        private Task<(IntroCard introCard, Exception)> RetrieveChangeIndicatorCard(bool transmitterConnected)
         {
-            (IntroCard categoryItem, Exception) response = (null, null);
+            (IntroCard introCard, Exception) response = (null, null);
             if (transmitterConnected || !ShouldPresentIntroCard(IntroCardType.ChangeIndicator)) return Task.FromResult(response);
-            response.categoryItem = new ChangeIndicatorIntroCard(OnItemDismissed).SetupForDismissTime(_localSettings.ChangeIndicatorDismissCount, _localSettings.ChangeIndicatorIntroCardDismissDate);
+            response.introCard = new ChangeIndicatorIntroCard(OnItemDismissed).SetupForDismissTime(_localSettings.ChangeIndicatorDismissCount, _localSettings.ChangeIndicatorIntroCardDismissDate);
 
             return Task.FromResult(response);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveCareTeamCard(IList<CategoryItem> categoryItems)
+        private async Task<(IntroCard introCard, Exception)> RetrieveCareTeamCard(IList<CategoryItem> categoryItems)
         {
             var response = await Task.Run(_familyGroupService.GetFamilyAsync);
             if (!response.IsSuccessful)
@@ -236,7 +236,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (familyCareIntroCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveTodosCard(IList<CategoryItem> categoryItems)
+        private async Task<(IntroCard introCard, Exception)> RetrieveTodosCard(IList<CategoryItem> categoryItems)
         {
             var response = await Task.Run(_toDoService.GetToDoCardAsync);
 
@@ -255,7 +255,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (toDoIntroCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveUntrackedChangesCard()
+        private async Task<(IntroCard introCard, Exception)> RetrieveUntrackedChangesCard()
         {
             var response = await Task.Run(() => _diaperChangeService.GetRecentChangesAsync());
             if (!response.IsSuccessful)
@@ -268,7 +268,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (introCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveMonthlyReportCard()
+        private async Task<(IntroCard introCard, Exception)> RetrieveMonthlyReportCard()
         {
             var response = await Task.Run(() => _diaperChangeService.HasDiaperChangeBeenRegisteredAsync());
             if (!response.Value) return (null, null);
@@ -278,7 +278,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (monthlyReportIntroCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveWebshopCard()
+        private async Task<(IntroCard introCard, Exception)> RetrieveWebshopCard()
         {
             if (!ShouldPresentIntroCard(IntroCardType.Webshop)) return (null, null);
 
@@ -286,7 +286,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (webshopIntroCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveSurveyCardAsync()
+        private async Task<(IntroCard introCard, Exception)> RetrieveSurveyCardAsync()
         {
             if (_localSettings.SurveyIntroCardDismissDate is null)
                 _localSettings.SurveyIntroCardDismissDate = DateTime.Now;
@@ -297,7 +297,7 @@ namespace Lucy.Core.ViewModels.Home.IntroCards
             return (surveyIntroCard, null);
         }
 
-        private async Task<(IntroCard categoryItem, Exception)> RetrieveNewsCardAsync()
+        private async Task<(IntroCard introCard, Exception)> RetrieveNewsCardAsync()
         {
             if (_localSettings.NewsIntroCardDismissDate is null)
                 _localSettings.NewsIntroCardDismissDate = DateTime.Now;
