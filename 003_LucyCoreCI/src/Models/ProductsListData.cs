@@ -10,9 +10,9 @@ namespace Lucy.Core.CI.Models
         {
             Markets = new List<Market>();
 
-            foreach (var country in data)
+            foreach (var market in data)
             {
-                Markets.Add(new Market(country));
+                Markets.Add(new Market(market));
             }
         }
     }

@@ -117,10 +117,10 @@ namespace Lucy.Core.CI.ViewModels
         
         private async Task DisconnectTransmitter()
         {
-            var responseData =
+            var request =
                 Task.Run(() => _transmitterService.DisconnectTransmitterAsync());
 
-            var successful = await HandleRequestAsync(responseData);
+            var successful = await HandleRequestAsync(request);
             
             if (successful)
             {

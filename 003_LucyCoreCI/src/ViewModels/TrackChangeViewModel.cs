@@ -86,11 +86,11 @@ namespace Lucy.Core.CI.ViewModels
             SelectedEventChangedCommand = new MvxCommand<EventItem>(OnEventChanged);
         }
 
-        private void OnEventChanged(EventItem obj)
+        private void OnEventChanged(EventItem item)
         {
-            if (obj.CanDeselect)
+            if (item.CanDeselect)
             {
-                obj.Selected = !obj.Selected;
+                item.Selected = !item.Selected;
             }
 
             PrimaryCommand.RaiseCanExecuteChanged();

@@ -15,8 +15,7 @@ namespace Lucy.Core.CI.ViewModels.Base
         public override async Task Initialize()
         {
             await base.Initialize();
-            var success = await RetrieveDataAsync();
-            WasInitSuccessful = success;
+            WasInitSuccessful = await RetrieveDataAsync();
         }
 
         protected virtual Task<bool> RetrieveDataAsync() => Task.FromResult(true);
@@ -27,8 +26,7 @@ namespace Lucy.Core.CI.ViewModels.Base
 
             if (WasInitSuccessful == false && !LucyContext.IsLoggingOut)
             {
-                var success = await RetrieveDataAsync();
-                WasInitSuccessful = success;
+                WasInitSuccessful = await RetrieveDataAsync();
             }
             else if (_mustRefresh)
             {
@@ -42,8 +40,7 @@ namespace Lucy.Core.CI.ViewModels.Base
             get => _wasInitSuccessful;
             private set
             {
-                var previousValue = _wasInitSuccessful;
-                if (previousValue != value)
+                if (_wasInitSuccessful != value)
                 {
                     _wasInitSuccessful = value;
                     OnWasInitSuccessfulChanged();

@@ -128,15 +128,15 @@ namespace Lucy.Core.CI.ViewModels.Insights
 
 		public void CalculateHeightsAndMaxScale()
 		{
-			var heighestValue = Items.Max(t => t.Value);
+			var highestValue = Items.Max(t => t.Value);
 
-			if (heighestValue <= 10)
+			if (highestValue <= 10)
 			{
 				MaxScale = 10;
 			}
 			else
 			{
-				var x = heighestValue;
+				var x = highestValue;
 				var magnitude = 1;
 				var needIncrement = false;
 				while (x >= 10)

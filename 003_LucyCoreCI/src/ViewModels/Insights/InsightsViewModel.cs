@@ -70,7 +70,7 @@ namespace Lucy.Core.CI.ViewModels.Insights
 
             Localization = LocalizationService.Localized.Insights;
 
-            MessengerTokens.Add(Messenger.Subscribe<DiaperChangeCrudMessage>(async obj => { await ChangeTracked(obj); }));
+            MessengerTokens.Add(Messenger.Subscribe<DiaperChangeCrudMessage>(async message => { await ChangeTracked(message); }));
             MessengerTokens.Add(Messenger.Subscribe<NewFamilyAssociatedMessage>(_ => { ForceRefresh(); }));
             MessengerTokens.Add(Messenger.Subscribe<NotificationReceivedMessage>(async msg => { await NotificationReceived(msg); }));
             MessengerTokens.Add(Messenger.Subscribe<TimestampsFetchedMessage>(TimestampsFetched));
@@ -279,29 +279,29 @@ namespace Lucy.Core.CI.ViewModels.Insights
             return diaperChangeResult.IsSuccessful;
         }
 
-        private async Task ChangeTracked(DiaperChangeCrudMessage obj)
+        private async Task ChangeTracked(DiaperChangeCrudMessage message)
         {
-            DiagramPage dp = FindDiagramPage(obj.Payload);
-            switch (obj.Action)
+            DiagramPage page = FindDiagramPage(message.Payload);
+            switch (message.Action)
             {
                 case CrudAction.Created:
                 case CrudAction.Restored:
-                    dp?.AddDiaperChange(obj.Payload, CurrentFilter);
+                    page?.AddDiaperChange(message.Payload, CurrentFilter);
                     await RetrieveDataAsync();
                     break;
                 case CrudAction.Deleted:
-                    dp?.RemoveDiaperChange(obj.Payload, CurrentFilter);
+                    page?.RemoveDiaperChange(message.Payload, CurrentFilter);
                     await RetrieveDataAsync();
                     break;
                 case CrudAction.Updated:
-                    dp?.UpdateDiaperChange(obj.Payload, CurrentFilter);
+                    page?.UpdateDiaperChange(message.Payload, CurrentFilter);
                     await RetrieveDataAsync();
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
-            if (dp == CurrentPage)
+            if (page == CurrentPage)
             {
                 UpdateDiagram();
             }
@@ -484,9 +484,9 @@ namespace Lucy.Core.CI.ViewModels.Insights
                 return;
             }
 
-            DateTime now = DateTime.Today;
-            now = now.AddMonths(-1);
-            string previousMonthName = now.ToString("MMMM");
+            DateTime previousMonth = DateTime.Today;
+            previousMonth = previousMonth.AddMonths(-1);
+            string previousMonthName = previousMonth.ToString("MMMM");
             string description = string.Format(Localization.MonthlyReportDialogDescription, previousMonthName);
 
             bool shouldSendReport = await DialogService.ShowTwoOptionsAlert(Localization.MonthlyReportDialogTitle,

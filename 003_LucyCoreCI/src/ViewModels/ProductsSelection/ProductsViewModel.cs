@@ -92,9 +92,9 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
 		{
 			var title = string.Format(Localization.EditProductDialogTitle, IncontinenceProduct.Title);
 			var subtitle = Localization.EditProductDialogSubtitle;
-			var cancelButton = Localization.ReplaceDialogButton;
-			var okButton = Localization.RemoveDialogButton;
-			var dialogResult = await DialogService.ShowGenericAlert(title, subtitle, cancelButton, null, okButton, null, true, null);
+			var replaceButton = Localization.ReplaceDialogButton;
+			var removeButton = Localization.RemoveDialogButton;
+			var dialogResult = await DialogService.ShowGenericAlert(title, subtitle, replaceButton, null, removeButton, null, true, null);
 			switch (dialogResult)
 			{
 				case DialogResult.PrimaryButton:

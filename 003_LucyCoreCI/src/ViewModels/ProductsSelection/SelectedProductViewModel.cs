@@ -40,9 +40,9 @@ namespace Lucy.Core.CI.ViewModels.ProductsSelection
 		{
 			if (await HandleRequestAsync(Task.Run(async () =>
 			{
-				var productId = await _productSelectionService.RegisterProductAsync(IncontinenceProduct);
-				IncontinenceProduct.Id = productId?.Value;
-				return productId;
+				var response = await _productSelectionService.RegisterProductAsync(IncontinenceProduct);
+				IncontinenceProduct.Id = response?.Value;
+				return response;
 			})))
 			{
 				_lucyContext.IncontinenceProduct = IncontinenceProduct;

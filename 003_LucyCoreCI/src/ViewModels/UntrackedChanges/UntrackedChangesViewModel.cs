@@ -40,7 +40,7 @@ namespace Lucy.Core.CI.ViewModels.UntrackedChanges
 
             CloseCommand = new MvxAsyncCommand(() => Close(null));
 
-            ItemSelectedCommand = new MvxCommand<UntrackedChangeItem>(OnItemSelectedAsync);
+            ItemSelectedCommand = new MvxCommand<UntrackedChangeItem>(OnItemSelected);
         }
 
         public override bool ModalPresentation => true;
@@ -115,7 +115,7 @@ namespace Lucy.Core.CI.ViewModels.UntrackedChanges
             return NavigationService.Close(this, result);
         }
 
-        private void OnItemSelectedAsync(UntrackedChangeItem item)
+        private void OnItemSelected(UntrackedChangeItem item)
         {
             SelectedItem = item;
 

@@ -49,14 +49,12 @@ namespace Lucy.Core.CI.Services.LucyApi.Rest
         public async Task<ResponseData<CrudResult>> UpdateDiaperChangeAsync(DiaperChange change)
         {
             var responseData = await PutAsync<bool>("updatediaperchange", change);
-            var crudResponseData = new ResponseData<CrudResult>
-                                   {
-                                       Error = responseData.Error,
-                                       Value = new CrudResult {Id = change.DiaperChangeId},
-                                       Source = responseData.Source
-                                   };
-
-            return crudResponseData;
+            return new ResponseData<CrudResult>
+                   {
+                       Error = responseData.Error,
+                       Value = new CrudResult {Id = change.DiaperChangeId},
+                       Source = responseData.Source
+                   };
         }
 
         /// <summary>
