@@ -260,15 +260,15 @@ namespace Lucy.Core.ViewModels.Notebook
             HandleAddResult<Note>(result, (p, op) => ShowEditModal(p, op, editMode));
         }
 
-        private void NoteSaved(NoteCrudMessage obj)
+        private void NoteSaved(NoteCrudMessage message)
         {
-            switch (obj.Action)
+            switch (message.Action)
             {
                 case CrudAction.Created:
-                    _notebookHandler.InsertItem(new NoteModel(obj.Payload), Items);
+                    _notebookHandler.InsertItem(new NoteModel(message.Payload), Items);
                     break;
                 case CrudAction.Updated:
-                    _notebookHandler.UpdateItem(new NoteModel(obj.Payload), Items);
+                    _notebookHandler.UpdateItem(new NoteModel(message.Payload), Items);
                     break;
                 case CrudAction.Deleted:
                 case CrudAction.Restored:

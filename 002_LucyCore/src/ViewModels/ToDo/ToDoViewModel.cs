@@ -231,15 +231,15 @@ namespace Lucy.Core.ViewModels.ToDo
             }
         }
 
-        private void ToDoSaved(ToDoCrudMessage obj)
+        private void ToDoSaved(ToDoCrudMessage message)
         {
-            switch (obj.Action)
+            switch (message.Action)
             {
                 case CrudAction.Created:
-                    _toDoHandler.AddToDo(obj.Payload, ToDos);
+                    _toDoHandler.AddToDo(message.Payload, ToDos);
                     break;
                 case CrudAction.Updated:
-                    _toDoHandler.UpdateToDo(obj.Payload, ToDos);
+                    _toDoHandler.UpdateToDo(message.Payload, ToDos);
                     break;
                 case CrudAction.Deleted:
                     break;
