@@ -9,9 +9,9 @@ namespace Lucy.Droid.Common.Converters
     {
         protected override ViewStates Convert(bool value, Type targetType, object parameter, CultureInfo culture)
         {
-            var converter = (parameter is bool inverse) && inverse;
+            var invert = (parameter is bool inverse) && inverse;
 
-            return (value ^ converter) == false ? ViewStates.Gone : ViewStates.Visible;
+            return (value ^ invert) == false ? ViewStates.Gone : ViewStates.Visible;
         }
     }
 }

@@ -52,20 +52,20 @@ namespace Lucy.Droid.Common.Utils
         private static View GetStartView(LinearLayoutManager layoutManager,
             OrientationHelper helper)
         {
-            var firstChild = layoutManager.FindFirstVisibleItemPosition();
-            var lastChild = layoutManager.FindLastCompletelyVisibleItemPosition();
-            var isLastItem = layoutManager.ItemCount - 1;
+            var firstVisiblePosition = layoutManager.FindFirstVisibleItemPosition();
+            var lastCompletelyVisiblePosition = layoutManager.FindLastCompletelyVisibleItemPosition();
+            var lastItemPosition = layoutManager.ItemCount - 1;
 
-            if (firstChild != RecyclerView.NoPosition)
+            if (firstVisiblePosition != RecyclerView.NoPosition)
             {
-                var child = layoutManager.FindViewByPosition(firstChild);
+                var child = layoutManager.FindViewByPosition(firstVisiblePosition);
                 if (helper.GetDecoratedEnd(child) < helper.GetDecoratedMeasurement(child) / 2)
                 {
-                    child = layoutManager.FindViewByPosition(firstChild + 1);
+                    child = layoutManager.FindViewByPosition(firstVisiblePosition + 1);
                 }
-                else if (lastChild == isLastItem)
+                else if (lastCompletelyVisiblePosition == lastItemPosition)
                 {
-                    child = layoutManager.FindViewByPosition(isLastItem);
+                    child = layoutManager.FindViewByPosition(lastItemPosition);
                 }
 
                 return child;

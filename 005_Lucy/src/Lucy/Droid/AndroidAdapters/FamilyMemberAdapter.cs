@@ -50,10 +50,10 @@ namespace Lucy.Droid.AndroidAdapters
                 return;
             }
 
-            var visibilityAsInt = section.Visible ? ViewGroup.LayoutParams.WrapContent : 0;
-            var widthInt = section.Visible ? ViewGroup.LayoutParams.MatchParent : 0;
+            var height = section.Visible ? ViewGroup.LayoutParams.WrapContent : 0;
+            var width = section.Visible ? ViewGroup.LayoutParams.MatchParent : 0;
 
-            obj.Holder.ItemView.LayoutParameters = new RecyclerView.LayoutParams(widthInt ,visibilityAsInt);
+            obj.Holder.ItemView.LayoutParameters = new RecyclerView.LayoutParams(width ,height);
         }
         
         public class FamilyMemberTemplateSelector : IMvxTemplateSelector

@@ -22,9 +22,8 @@ namespace Lucy.Droid.AndroidAdapters
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
         {
             var item = GetRawItem(groupPosition, childPosition);
-            var itemTemplateId = ItemTemplateId;
 
-            return this.GetBindableView(convertView, item, parent, itemTemplateId);
+            return this.GetBindableView(convertView, item, parent, ItemTemplateId);
         }
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)

@@ -5,14 +5,14 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Event | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.GenericParameter, AllowMultiple = false, Inherited = false)]
 	sealed partial class NullableAttribute : Attribute
 	{
-		public NullableAttribute (byte e)
+		public NullableAttribute (byte value)
 		{
-			NullableFlags = new byte[] { e };
+			NullableFlags = new byte[] { value };
 		}
 
-		public NullableAttribute (byte[] e)
+		public NullableAttribute (byte[] value)
 		{
-			NullableFlags = e;
+			NullableFlags = value;
 		}
 	}
 	
@@ -20,9 +20,9 @@ namespace System.Runtime.CompilerServices
 	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method | AttributeTargets.Interface | AttributeTargets.Delegate, AllowMultiple = false, Inherited = false)]
 	sealed partial class NullableContextAttribute : Attribute
 	{
-		public NullableContextAttribute (byte e)
+		public NullableContextAttribute (byte value)
 		{
-			Flag = e;
+			Flag = value;
 		}
 	}
 

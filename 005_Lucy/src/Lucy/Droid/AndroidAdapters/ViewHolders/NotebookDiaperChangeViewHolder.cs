@@ -12,16 +12,16 @@ namespace Lucy.Droid.AndroidAdapters.ViewHolders
         public NotebookDiaperChangeViewHolder(View itemView, IMvxAndroidBindingContext context) : base(itemView, context)
         {
             var helpfulIcon = itemView.FindViewById<ImageView>(Resource.Id.likeHandIcon);
-            var helpdulText = itemView.FindViewById<TextView>(Resource.Id.helpdulText);
+            var helpfulText = itemView.FindViewById<TextView>(Resource.Id.helpdulText);
 
             if (helpfulIcon != null)
             {
                 helpfulIcon.Visibility = ViewStates.Gone;
             }
 
-            if (helpdulText != null)
+            if (helpfulText != null)
             {
-                helpdulText.Visibility = ViewStates.Gone;
+                helpfulText.Visibility = ViewStates.Gone;
             }
 
             this.DelayBind(SetupBindings);

@@ -49,8 +49,7 @@ namespace Lucy.Droid.Views.Onboarding
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var inflatedView = this.BindingInflate(Resource.Layout.fragment_onboarding_page, null);
-            return inflatedView;
+            return this.BindingInflate(Resource.Layout.fragment_onboarding_page, null);
         }
     }
 }

@@ -50,11 +50,11 @@ namespace Lucy.Droid.CI.Views.Add
             {
                 _canChangeDate = value;
                 var colorRes = _canChangeDate ? Resource.Color.buttons_blue : Resource.Color.light_grey_color;
-                var colorId = ColorStateList.ValueOf(Resources.GetColor(colorRes, null));
-                ImageViewCompat.SetImageTintList(_timeIcon, colorId);
-                _timeText.SetTextColor(colorId);
-                ImageViewCompat.SetImageTintList(_dateIcon, colorId);
-                _dateText.SetTextColor(colorId);
+                var colorStateList = ColorStateList.ValueOf(Resources.GetColor(colorRes, null));
+                ImageViewCompat.SetImageTintList(_timeIcon, colorStateList);
+                _timeText.SetTextColor(colorStateList);
+                ImageViewCompat.SetImageTintList(_dateIcon, colorStateList);
+                _dateText.SetTextColor(colorStateList);
                 _timeChevron.Visibility = _dateChevron.Visibility = _canChangeDate ? ViewStates.Visible : ViewStates.Gone;
                 var backgroundRes = _canChangeDate ? Resource.Drawable.rounded_bordered_background : Resource.Color.transparent;
                 _dateContent.SetBackgroundResource(backgroundRes);

@@ -292,7 +292,7 @@ namespace Lucy.Droid.CI.Views.Insights
             var set = this.CreateBindingSet<InsightsView, InsightsViewModel>();
             set.Bind(this).For(v => v.CurrentFilter).To(vm => vm.CurrentFilter);
             set.Bind(_changesView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.Changes);
-            set.Bind(_leakageView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.Leakage);
+            set.Bind(_leakageView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.Leakages);
             set.Bind(_fecesView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.Feces);
             set.Bind(_redSkinView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.RedSkin);
             set.Bind(_toiletVisitsView).For(v => v.BindClick()).To(vm => vm.ApplyFilterCommand).CommandParameter(HistoryFilter.ToiletVisits);
@@ -320,7 +320,7 @@ namespace Lucy.Droid.CI.Views.Insights
         private void UpdateFilterViews(HistoryFilter currentFilter)
         {
             SetFilterAppearance(_changesView, _changesCount, _changesTitle, currentFilter == HistoryFilter.Changes);
-            SetFilterAppearance(_leakageView, _leakageCount, _leakageTitle, currentFilter == HistoryFilter.Leakage);
+            SetFilterAppearance(_leakageView, _leakageCount, _leakageTitle, currentFilter == HistoryFilter.Leakages);
             SetFilterAppearance(_fecesView, _fecesCount, _fecesTitle, currentFilter == HistoryFilter.Feces);
             SetFilterAppearance(_redSkinView, _redSkinCount, _redSkinTitle, currentFilter == HistoryFilter.RedSkin);
             SetFilterAppearance(_toiletVisitsView, _toiletVisitsCount, _toiletVisitsTitle, currentFilter == HistoryFilter.ToiletVisits);

@@ -137,7 +137,7 @@ namespace Lucy.Droid.CI.Views.Menu.ProductsSelection
             set.Bind(_longText).To(vm => vm.Localization.Long);
             set.Bind(this).For(v => v.HasWebshopLink).To(vm => vm.HasWebshopLink);
             set.Bind(_webshopLinkView).For(v => v.BindClick()).To(vm => vm.OpenWebshopLinkCommand);
-            set.Bind(_webshopLinkText).To(vm => vm.Localization.VisitRalrerenWebshop);
+            set.Bind(_webshopLinkText).To(vm => vm.Localization.VisitTenaWebshop);
             set.Bind(_webshopLinkSubtext).To(vm => vm.Localization.ExternalPage);
             set.Apply();
         }
