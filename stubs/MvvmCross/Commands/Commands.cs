@@ -162,7 +162,7 @@ namespace MvvmCross.Commands
         }
 
         /// <summary>
-        /// For `new MvxAsyncCommand(_ => ...)` (002_LucyCore NoteItem). Nothing here cancels a run, so the token
+        /// For `new MvxAsyncCommand(_ => ...)` (Lucy.Core NoteItem). Nothing here cancels a run, so the token
         /// is CancellationToken.None.
         /// </summary>
         public MvxAsyncCommand(Func<CancellationToken, Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
