@@ -1,4 +1,4 @@
-// Part of the console host that plays the phone for the Lucy core: what 005_Lucy/src/Lucy/Droid/Setup.cs does on
+// Part of the console host that plays the phone for the Lucy core: what Lucy.Droid/src/Lucy/Droid/Setup.cs does on
 // the phone (the platform services, App.Initialize and the app start), and the typed commands of the user.
 using System;
 using System.Collections;
